@@ -1,0 +1,25 @@
+using Brivizo.Gui.Documentation;
+namespace Brivizo
+{
+    /// <summary>
+    /// Represents vertical alignment.
+    /// </summary>
+    [GuiSupport]
+    public enum VAlign
+    {
+        /// <summary>
+        /// Align to top.
+        /// </summary>
+        Top,
+
+        /// <summary>
+        /// Align to center.
+        /// </summary>
+        Center,
+
+        /// <summary>
+        /// Align to bottom.
+        /// </summary>
+        Bottom
+    }
+}

@@ -1,0 +1,49 @@
+using System;
+using System.Text;
+
+namespace UniPrep
+{
+	// A define chunk
+	public class DefineChunk : Chunk
+	{
+		public string Expression;
+		public MacroParser Macro;
+		public DirectiveType Type;
+
+		public DefineChunk(DirectiveType type)
+		{
+			Type = type;
+		}
+
+		public override void Parse(Parser parser)
+		{
+			// Always consumes a Define token, even when Type is DefineBlank. The fixed offset of 8
+			// is the length of "#define".
+			Expression = parser.Consume(DirectiveType.Define).Value.Substring(8).Trim();
+			Macro = new MacroParser(Expression);
+			Macro.Parse(Type == DirectiveType.DefineBlank);
+		}
+
+		public override void Compile(StringBuilder str, CompileArgs args)
+		{
+			if (Macro.IsDefine)
+			{
+                // A plain define is added at most once. A macro replaces any earlier one of the
+                // same name after printing a warning.
+                if (!args.Defines.Contains(Macro.Symbol))
+                    args.Defines.Add(Macro.Symbol);
+			}
+			else
+			{
+				if (args.Macros.ContainsKey(Macro.Symbol))
+					Console.WriteLine(string.Format("Warning! Redefinition of macro '{0}'", Macro.Symbol));
+				args.Macros[Macro.Symbol] = Macro;
+			}
+		}
+
+		public override string ToString()
+		{
+			return string.Format("#define {0}{1}", Expression, Environment.NewLine);
+		}
+	}
+}

@@ -1,0 +1,12 @@
+namespace LD32
+{
+	/// <summary>
+	/// Display modes.
+	/// </summary>
+	public enum FullscreenType
+	{
+		Windowed = 0,
+		Borderless = 1,
+		Fullscreen = 2
+	}
+}

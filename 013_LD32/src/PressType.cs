@@ -1,0 +1,11 @@
+namespace LD32
+{
+	/// <summary>
+	/// Down is the first press and Hold is a repeat.
+	/// </summary>
+	public enum PressType
+	{
+		Down,
+		Hold,
+	}
+}

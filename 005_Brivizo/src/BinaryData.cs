@@ -10,7 +10,7 @@ namespace Brivizo
     /// unchanged.
     /// </summary>
     [LoadableFromAttribute(FileType.Binary)]
-    public class BinaryData : IFileResult
+    public partial class BinaryData : IFileResult
     {
         private Endian dataEndian;
         private int length;

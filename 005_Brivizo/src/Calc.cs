@@ -10,7 +10,7 @@ namespace Brivizo
 	/// </summary>
 	[DonkeyType]
 	[DefaultMemberReflectability(MemberReflectability.Allow)]
-	public static class Calc
+	public static partial class Calc
 	{
 		/// <summary>
 		/// A fractional representation of PI.

@@ -14,7 +14,7 @@ namespace Brivizo
 	/// </summary>
 	[DonkeyType]
 	[DefaultMemberReflectability(MemberReflectability.Allow)]
-	public struct Color
+	public partial struct Color
 	{
 		/// <summary>
 		/// Channel layout: R in bits 0-7, G in 8-15, B in 16-23, A in 24-31. Written in hex this

@@ -146,7 +146,7 @@ namespace Brivizo.Serialization.Streaming
                     // of through EndReadArray.
                     if (this.reader is IJsonContainerFinalizer reader)
                     {
-                        reader.FinalizeArray();
+                        reader.FinalizeArray(false);
                     }
                     else
                     {

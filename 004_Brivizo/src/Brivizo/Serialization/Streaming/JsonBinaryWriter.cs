@@ -651,7 +651,7 @@ namespace Brivizo.Serialization.Streaming
 					throw new StreamingJsonTempException();
 				WriteNull(key);
 				// The returned writer is marked null so that closing it writes no ']'.
-				return new JsonFixedArrayWriter(this, isNull: true);
+				return new JsonFixedArrayWriter(this, nullArray: true);
 			}
 
 			return WriteFixedArray(value.Count, key, minLength, maxLength);
@@ -660,7 +660,7 @@ namespace Brivizo.Serialization.Streaming
 		public JsonFixedArrayWriter WriteFixedArray(int length, string key = null, int minLength = 0, int maxLength = -1)
 		{
 			BeginWriteFixedArray(length, key, minLength, maxLength);
-			return new JsonFixedArrayWriter(this, isNull: false);
+			return new JsonFixedArrayWriter(this, nullArray: false);
 		}
 
 		#endregion

@@ -62,7 +62,7 @@ namespace Brivizo.Serialization.Streaming
                     // leaves the reader inside the object.
                     if (this.reader is IJsonContainerFinalizer reader)
                     {
-                        reader.FinalizeObject();
+                        reader.FinalizeObject(false);
                     }
                     else
                     {

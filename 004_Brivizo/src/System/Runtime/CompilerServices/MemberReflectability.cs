@@ -10,6 +10,21 @@ namespace System.Runtime.CompilerServices
     /// </summary>
     public enum MemberReflectability
     {
+        /// <summary>
+        /// No members.
+        /// </summary>
+        None = 0,
+
+        /// <summary>
+        /// Public and protected members.
+        /// </summary>
+        PublicAndProtected = 1,
+
+        /// <summary>
+        /// All members except private ones.
+        /// </summary>
+        NonPrivate = 2,
+
         Public = 4,
         Instance = 8,
         NonPublic = 16,
@@ -27,6 +42,18 @@ namespace System.Runtime.CompilerServices
         /// 16380 is every bit from 4 through 8192 set (16384 − 4). It therefore includes Inherited
         /// and covers the bits of Methods2.
         /// </summary>
-        All = 16380
+        All = 16380,
+        // Spellings used by other callers for the same sets.
+        Allow = All,
+        Visible = PublicAndProtected,
+        Internal = NonPrivate,
+        /// <summary>
+        /// Only members marked with <see cref="ReflectableAttribute"/>.
+        /// </summary>
+        Explicit = 16384,
+        /// <summary>
+        /// Declared public properties and members marked with <see cref="ReflectableAttribute"/>.
+        /// </summary>
+        NoneAndAttributedPropertiesPlusSpecific = 32768
     }
 }

@@ -59,6 +59,7 @@ namespace Brivizo.Gui.FlowLang.Lexing
         /// A new line token.
         /// </summary>
         LINEBREAK,
+        NEWLINE = LINEBREAK,
 
         /// <summary>
         /// A string token.

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 
-namespace UniPrep
+namespace Brivizo
 {
     /// <summary>
     /// Parser code that does an excellent job of parsing a string into a list of arguments following

@@ -3,11 +3,11 @@ using System.Runtime.CompilerServices;
 namespace Brivizo
 {
     /// <summary>
-    /// Adds the reverse of ToJson, returning a T from JSON.
+    /// Adds the reverse of ToDynamicMap, returning a T from a map of its state.
     /// </summary>
     public interface IMappable<T> : IMappable
     {
         [PreserveName]
-        T FromJson(JsonValue json);
+        T FromDynamicMap(dynamic map);
     }
 }

@@ -74,13 +74,14 @@ namespace Brivizo.DotNet
 
 		/// <summary>
 		/// "{0}" is replaced by the file path in OpenDB. Shared mode lets several connections open
-		/// the same file, which the per-thread instances require.
+		/// the same file, which the per-thread instances require. Keys compare by ordinal, so they
+		/// are case-sensitive.
 		/// </summary>
 		static readonly Dictionary<string, string> connectionSettings = new Dictionary<string, string>()
 		{
 			{"Filename", "{0}"},
-			{"Mode", "Shared"},
-			{"UTC", "true"}
+			{"Connection", "Shared"},
+			{"Collation", "en-US/Ordinal"}
 		};
 
 		/// <summary>
@@ -92,7 +93,35 @@ namespace Brivizo.DotNet
 		[ThreadStatic]
 		static DBFinalizer _dbFinalizer;
 		[ThreadStatic]
-		private static LiteCollection<DBKvp> collection;
+		private static ILiteCollection<DBKvp> collection;
+
+		/// <summary>
+		/// LiteDB 5 keeps the open transaction on the database; this gives it a disposable form
+		/// that rolls back when disposed before Commit.
+		/// </summary>
+		sealed class Transaction : IDisposable
+		{
+			readonly LiteDatabase db;
+			bool committed;
+
+			public Transaction(LiteDatabase db)
+			{
+				this.db = db;
+				db.BeginTrans();
+			}
+
+			public void Commit()
+			{
+				db.Commit();
+				committed = true;
+			}
+
+			public void Dispose()
+			{
+				if (!committed)
+					db.Rollback();
+			}
+		}
 
 		#region Storage
 		[ThreadStatic]
@@ -134,6 +163,7 @@ namespace Brivizo.DotNet
 
 			// Keeps leading and trailing spaces in stored strings instead of trimming them.
 			_db.Mapper.TrimWhitespace = false;
+			_db.UtcDate = true;
 			_dbFinalizer = new DBFinalizer(_db);
 
 			collection = _db.GetCollection<DBKvp>(storageName);
@@ -167,9 +197,10 @@ namespace Brivizo.DotNet
 
 		public void Clear(string startsWith)
 		{
-			using (var trans = DB.BeginTrans())
+			using (var trans = new Transaction(DB))
 			{
-				collection.Delete(x => x.Key.StartsWith(startsWith));
+				foreach (var key in Keys(startsWith).ToList())
+					collection.DeleteMany(x => x.Key == key);
 
 				// Recreates the unique key index inside the transaction, since Clear() may have
 				// dropped it.
@@ -200,7 +231,7 @@ namespace Brivizo.DotNet
 			{
 				// Find and update run in one transaction so a key is either updated or inserted
 				// once; the unique index rejects a duplicate insert.
-				using (var trans = DB.BeginTrans())
+				using (var trans = new Transaction(DB))
 				{
 					var item = collection.FindOne(x => x.Key == key);
 					if (item != null)
@@ -225,8 +256,8 @@ namespace Brivizo.DotNet
 
 		public void RemoveItem(string key)
 		{
-			using (var trans = DB.BeginTrans()) {
-				collection.Delete(x => x.Key == key);
+			using (var trans = new Transaction(DB)) {
+				collection.DeleteMany(x => x.Key == key);
 				collection.EnsureIndex(x => x.Key, true);
 				trans.Commit();
 			}
@@ -252,7 +283,9 @@ namespace Brivizo.DotNet
 		{
 			foreach (var item in collection.Find(x => x.Key.StartsWith(startsWith)))
 			{
-				yield return item.Key;
+				// LiteDB 5 runs StartsWith as LIKE, where "_" and "%" match any text.
+				if (item.Key.StartsWith(startsWith, StringComparison.Ordinal))
+					yield return item.Key;
 			}
 		}
 		#endregion

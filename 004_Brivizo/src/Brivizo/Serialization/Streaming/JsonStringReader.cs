@@ -1765,13 +1765,34 @@ namespace Brivizo.Serialization.Streaming
 					throw new StreamingJsonTempException();
 				}
 
-				numberExponent = 0;
+				numberExponent = NumberExponent(str.ToString());
 
 				return new JsonToken(str.ToString(), JsonTokenType.Number);
 			}
 			default:
 				throw new StreamingJsonTempException();
 			}
+		}
+
+		/// <summary>
+		/// The power of ten of a number token's last significant digit: 1.5 gives -1, 100 and 1.0
+		/// give 0, 15e2 gives 2.
+		/// </summary>
+		private static int NumberExponent(string number)
+		{
+			int e = number.IndexOfAny(new[] { 'e', 'E' });
+			int exponent = 0;
+			if (e >= 0)
+			{
+				int.TryParse(number.Substring(e + 1), System.Globalization.NumberStyles.AllowLeadingSign, System.Globalization.CultureInfo.InvariantCulture, out exponent);
+				number = number.Substring(0, e);
+			}
+			int dot = number.IndexOf('.');
+			if (dot >= 0)
+			{
+				exponent -= number.TrimEnd('0').Length - dot - 1;
+			}
+			return exponent;
 		}
 
 		private void ReadTokenEscape()

@@ -36,6 +36,14 @@ namespace System.Runtime.CompilerServices
         }
 
         /// <summary>
+        /// Public and protected members, the same members a type without the attribute offers.
+        /// </summary>
+        public DefaultMemberReflectabilityAttribute()
+            : this(MemberReflectability.PublicAndProtected)
+        {
+        }
+
+        /// <summary>
         /// Read-only after construction. Inherited = true with AllowMultiple = false lets a derived
         /// class see its base class setting unless it applies its own.
         /// </summary>

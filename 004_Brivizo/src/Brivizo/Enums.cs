@@ -23,7 +23,11 @@ namespace Brivizo
         Floor,
         Ceiling,
         Round,
-        Truncate
+        Truncate,
+        /// <summary>
+        /// An odd leftover puts the extra pixel right and below: the same as Floor.
+        /// </summary>
+        CenterLeftTop = Floor
     }
     public enum ColorLerpMode
     {

@@ -65,6 +65,14 @@ namespace Brivizo
 		}
 
 		/// <summary>
+		/// Red, green and blue scaled by alpha; alpha is kept.
+		/// </summary>
+		public HdrColor Premultiply()
+		{
+			return new HdrColor((double)R * A, (double)G * A, (double)B * A, A);
+		}
+
+		/// <summary>
 		/// Channels are clamped to the byte range.
 		/// </summary>
 		public static explicit operator Color(HdrColor c)

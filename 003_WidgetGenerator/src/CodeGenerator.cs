@@ -32,7 +32,7 @@ namespace WidgetGenerator
         private const string fmtRenderGuardStart = "            if ({0}) {{\n";
         private const string fmtRenderGuardEnd = "            }}\n";
 
-private const string fmtMain =
+internal const string fmtMain =
 @"{10}
 {7}
 namespace {0} {{

@@ -1,5 +1,6 @@
 using System;
-using Brivizo.Json;
+using System.Collections.Generic;
+using System.Linq;
 using Brivizo;
 using System.IO;
 using Exception = System.Exception;
@@ -25,6 +26,97 @@ namespace WidgetGenerator
         Using,
         Files,
         Directory
+    }
+
+    /// <summary>
+    /// The command line. "generate" writes the C# of each .ui and .flow file next to it and checks
+    /// the result by compiling it in memory with the other files; "compile" builds an assembly.
+    /// A word "-name" naming a member of ArgumentState or CompilerArgumentState switches the list
+    /// the following words go to. Errors are printed and give exit code 1.
+    /// </summary>
+    public static class Program
+    {
+        private const string usage =
+@"WidgetGenerator.exe generate <contextType> <namespace> <file> ... [-assemblies <assembly> ...] [-using <namespace> ...]
+WidgetGenerator.exe compile <contextType> <namespace> <out.dll> [-refs <assembly> ...] [-using <namespace> ...] [-files <file> ...] [-directory <dir> ...]";
+
+        public static int Main(string[] args)
+        {
+            try
+            {
+                if (args.Length > 0 && args[0] == "generate")
+                {
+                    var lists = ParseArguments<ArgumentState>(args);
+                    var words = lists[ArgumentState.None];
+                    if (words.Count > 2)
+                    {
+                        GuiCompiler.FromFiles(words[0], words[1], lists[ArgumentState.Assemblies], lists[ArgumentState.Using], words.Skip(2).ToList());
+                        return 0;
+                    }
+                }
+                else if (args.Length > 0 && args[0] == "compile")
+                {
+                    var lists = ParseArguments<CompilerArgumentState>(args);
+                    var words = lists[CompilerArgumentState.None];
+                    if (words.Count == 3)
+                    {
+                        var files = lists[CompilerArgumentState.Files];
+                        foreach (var dir in lists[CompilerArgumentState.Directory])
+                        {
+                            files.AddRange(SourcesIn(dir));
+                        }
+                        GuiCompiler.FromFiles(words[0], words[1], lists[CompilerArgumentState.Refs], lists[CompilerArgumentState.Using], Path.GetFullPath(words[2]), false, files);
+                        return 0;
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                Console.Error.WriteLine(e.Message);
+                return 1;
+            }
+            Console.Error.WriteLine(usage);
+            return 1;
+        }
+
+        /// <summary>
+        /// The words after the mode, by state; words before the first switch are under None.
+        /// </summary>
+        private static Dictionary<T, List<string>> ParseArguments<T>(string[] args) where T : struct
+        {
+            var lists = Enum.GetValues(typeof(T)).Cast<T>().ToDictionary(s => s, s => new List<string>());
+            var state = default(T);
+            foreach (var arg in args.Skip(1))
+            {
+                T next;
+                if (arg.Length > 1 && arg[0] == '-' && char.IsLetter(arg[1]) && Enum.TryParse(arg.Substring(1), true, out next))
+                {
+                    state = next;
+                }
+                else
+                {
+                    lists[state].Add(arg);
+                }
+            }
+            return lists;
+        }
+
+        /// <summary>
+        /// The .ui, .flow and .cs files under dir. A .cs file beside a .ui or .flow file of the same
+        /// name is that file's output, written anew, so it is left out.
+        /// </summary>
+        private static IEnumerable<string> SourcesIn(string dir)
+        {
+            var extensions = new[] { ".ui", ".flow", ".cs" };
+            foreach (var file in Directory.GetFiles(dir, "*", SearchOption.AllDirectories))
+            {
+                string ext = Path.GetExtension(file).ToLowerInvariant();
+                if (extensions.Contains(ext) && !(ext == ".cs" && (File.Exists(Path.ChangeExtension(file, ".ui")) || File.Exists(Path.ChangeExtension(file, ".flow")))))
+                {
+                    yield return file;
+                }
+            }
+        }
     }
 
 }

@@ -36,7 +36,9 @@ namespace WidgetGenerator.Parsing
         PrevRight,
         PrevBottom,
         PrevWidth,
-        PrevHeight
+        PrevHeight,
+        PragmaMemberPath,
+        PragmaLocPath
     }
 
     /// <summary>
@@ -73,7 +75,7 @@ namespace WidgetGenerator.Parsing
         /// Turns a raw UI value into text: null becomes "null", bools become lowercase keywords,
         /// lists become one line per element with no trailing newline.
         /// </summary>
-        public static string GetString(object obj, HashSet<string> extFiles, string path)
+        public static string GetString(object obj, HashSet<string> extFiles = null, string path = null)
         {
             if (obj == null)
             {

@@ -92,13 +92,13 @@ namespace WidgetGenerator.Parsing
                 result.Append(namePrefix);
             }
 
+            // Each ancestor goes in front of the nearer ones, so the path runs from the outermost.
+            int start = result.Length;
             while ((widget = widget.Parent) != null)
             {
                 if (widget.RelativeName != "this" | includeThis)
                 {
-                    result.Append(prefix);
-                    result.Append(widget.RelativeName);
-                    result.Append(suffix);
+                    result.Insert(start, prefix + widget.RelativeName + suffix);
                 }
             }
             result.Append(prefix);

@@ -75,9 +75,9 @@ namespace Brivizo.Text
         public string Source { get { return regex.ToStringInvariant(); } }
         public int LastIndex { get; set; }
 
-        public Regex(string pattern, RegexFlags flags)
+        public Regex(string pattern, RegexFlags flags = RegexFlags.None)
         {
-            regex = new System.Text.RegularExpressions.Regex( pattern, System.Text.RegularExpressions.RegexOptions.CultureInvariant | (flags.HasFlag( RegexFlags.IgnoreCase ) ? System.Text.RegularExpressions.RegexOptions.IgnoreCase : 0) | (flags.HasFlag( RegexFlags.Multiline ) ? System.Text.RegularExpressions.RegexOptions.Multiline : 0) );
+            regex = new System.Text.RegularExpressions.Regex( pattern, System.Text.RegularExpressions.RegexOptions.CultureInvariant | (flags.HasFlag( RegexFlags.IgnoreCase ) ? System.Text.RegularExpressions.RegexOptions.IgnoreCase : 0) | (flags.HasFlag( RegexFlags.Multiline ) ? System.Text.RegularExpressions.RegexOptions.Multiline : 0) | (flags.HasFlag( RegexFlags.Compiled ) ? System.Text.RegularExpressions.RegexOptions.Compiled : 0) );
             global = flags.HasFlag( RegexFlags.Global );
         }
 

@@ -28,6 +28,11 @@ namespace Brivizo.Text
         /// <summary>
         /// Matches all possible strings instead of the first one
         /// </summary>
-        Global = 4
+        Global = 4,
+
+        /// <summary>
+        /// Compiles the expression to code for faster matching
+        /// </summary>
+        Compiled = 8
     }
 }

@@ -26,7 +26,7 @@ namespace Brivizo.FNAEXT
 
         public DummyStreamedSound(string file)
         {
-            if (!File.Exists(file))
+            if (!System.IO.File.Exists(file))
             {
                 throw new FileNotFoundException(string.Format("Streamed audio file {0} not found.", file));
             }

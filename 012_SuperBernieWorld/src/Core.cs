@@ -6,7 +6,7 @@ using Brivizo.IO;
 
 using SuperBernieWorld.Entities;
 using SuperBernieWorld.Maps;
-using CoroutinePool = SuperBernieWorld.Coroutines.CoroutinePool;
+using CoroutinePool = Coroutines.CoroutinePool;
 
 namespace SuperBernieWorld {
 	/// <summary>

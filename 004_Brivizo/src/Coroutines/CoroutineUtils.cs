@@ -8,7 +8,11 @@ namespace Coroutines
         Suspended = 0,
         Waiting,
         Running,
-        Dead
+        Dead,
+        /// <summary>
+        /// Another name for Dead: the routine has run to its end.
+        /// </summary>
+        Finished = Dead
     }
     public enum CoWaitType
     {

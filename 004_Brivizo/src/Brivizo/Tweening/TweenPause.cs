@@ -194,10 +194,6 @@ namespace Brivizo.Tweening
 		}
 		
 		IBaseTween IBaseTween.Start() {
-			
-			// This tick runs before Start() resets started, so start callbacks run here and again
-			// on the first managed tick.
-			Tick(0);
 			return Start();
 		}
 		#endregion

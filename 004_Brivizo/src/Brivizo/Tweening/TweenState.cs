@@ -18,6 +18,16 @@ namespace Brivizo.Tweening
         /// <summary>
         /// The tween is paused.
         /// </summary>
-        Paused = 2
+        Paused = 2,
+
+        /// <summary>
+        /// Another name for Stopped, the state a tween ends in.
+        /// </summary>
+        Completed = Stopped,
+
+        /// <summary>
+        /// Another name for Stopped, the state a tween ends in.
+        /// </summary>
+        Finished = Stopped
     }
 }

@@ -25,10 +25,6 @@ namespace Brivizo
 		{
 		}
 
-		public RectangleF(Vector2 location, Vector2 size) : this(location.X, location.Y, size.X, size.Y)
-		{
-		}
-
 		public static readonly RectangleF Empty = new RectangleF();
 
 		public static RectangleF FromLTRB(double left, double top, double right, double bottom)

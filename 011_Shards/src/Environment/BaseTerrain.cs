@@ -13,6 +13,11 @@ namespace Shards.Environment
 		Dirt,
 		Grass,
 		Sand,
-		Snow
+		Snow,
+
+		/// <summary>
+		/// The renderer's name for Void.
+		/// </summary>
+		Blank = Void
 	}
 }

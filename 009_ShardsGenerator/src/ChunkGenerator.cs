@@ -31,8 +31,7 @@ namespace Shards.Generator
 
         /// <summary>
         /// A tile takes the first neighbouring terrain whose bilinear weight exceeds the noise at
-        /// that tile. Otherwise it stays 0, the chunk's own type. The stored value is the type plus
-        /// one, so 0 stays free.
+        /// that tile. Otherwise it keeps the chunk's own type.
         /// </summary>
         protected IEnumerable<Int32> FillTiles(bool overlaid, int size, List<int> terrainTypes,
           List<double[,]> values)
@@ -47,7 +46,7 @@ namespace Shards.Generator
             {
                 for (int hx = 0; hx < size; ++hx)
                 {
-                    int termod = 0;
+                    int termod = overlaid ? (int)Chunk.Overlay : (int)Chunk.Terrain;
                     for (int i = 0; i < terrainTypes.Count; ++i)
                     {
                         // The noise is sampled at world coordinates, so the pattern runs on across
@@ -57,7 +56,7 @@ namespace Shards.Generator
 
                         if (td < 0)
                         {
-                            termod = terrainTypes[i] + 1;
+                            termod = terrainTypes[i];
                             break;
                         }
                     }

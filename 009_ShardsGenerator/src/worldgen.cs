@@ -48,11 +48,11 @@ namespace Shards.Generator
 
         public void Update()
         {
-            // Completion is detected by polling. The finished world is handed over only if
-            // generation was not cancelled.
+            // Completion is detected by polling. A cancelled or failed run never reports done, and
+            // the finished world is handed over only if generation was not cancelled.
             if (!thread.IsAlive && threadStarted)
             {
-                done = true;
+                done = !cancelled;
 
                 if (!cancelled)
                     world.FinishedGenerating(this);
@@ -547,14 +547,14 @@ namespace Shards.Generator
 
             if (rivers[0, 2].FreshWater && rivers[0, 1].Overlay != OverlaidTerrain.Marsh && rivers[1, 2].Overlay != OverlaidTerrain.Marsh)
             {
-                Chunk toFind = CachedNoise.RandomNoise[x - 1, y - 1] > 0.5 ? rivers[0, 1] : rivers[1, 2];
+                Chunk toFind = CachedNoise.RandomNoise[x - 1, y + 1] > 0.5 ? rivers[0, 1] : rivers[1, 2];
                 toFind.Biome = Biome.RiverLake;
                 toFind.Overlay = OverlaidTerrain.Marsh;
             }
 
             if (rivers[2, 2].FreshWater && rivers[2, 1].Overlay != OverlaidTerrain.Marsh && rivers[1, 2].Overlay != OverlaidTerrain.Marsh)
             {
-                Chunk toFind = CachedNoise.RandomNoise[x + 1, y - 1] > 0.5 ? rivers[2, 1] : rivers[1, 2];
+                Chunk toFind = CachedNoise.RandomNoise[x + 1, y + 1] > 0.5 ? rivers[2, 1] : rivers[1, 2];
                 toFind.Biome = Biome.RiverLake;
                 toFind.Overlay = OverlaidTerrain.Marsh;
             }

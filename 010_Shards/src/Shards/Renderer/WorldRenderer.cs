@@ -32,8 +32,8 @@ namespace Shards.Renderer
         /// </summary>
         private Variation variation = new Variation(new RNG(2389457));
 
-        private List<BaseTerrain> baseOrder = new List<BaseTerrain> { BaseTerrain.WATER, BaseTerrain.LIQUID, BaseTerrain.DIRT, BaseTerrain.SAND, BaseTerrain.GROUND };
-        private List<OverlaidTerrain> overlayOrder = new List<OverlaidTerrain> { OverlaidTerrain.FULL, OverlaidTerrain.CORNERS, OverlaidTerrain.EDGES };
+        private List<BaseTerrain> baseOrder = new List<BaseTerrain> { BaseTerrain.Blank, BaseTerrain.Dirt, BaseTerrain.Sand, BaseTerrain.Grass, BaseTerrain.Snow };
+        private List<OverlaidTerrain> overlayOrder = new List<OverlaidTerrain> { OverlaidTerrain.FULL, OverlaidTerrain.Mountains, OverlaidTerrain.Water };
 
         public WorldRenderer(IWorldGenerator world, ContentManager content)
         {
@@ -102,7 +102,7 @@ namespace Shards.Renderer
             foreach (var type in baseOrder)
             {
                 tileset = assets.GetTileset(type);
-                // Both tileset and tile must be non-null for every type in the base order.
+                // Every type in the base order has a tileset in Assets; a null tile is skipped.
                 if (tiles[1, 1].BaseType == type) tile = tileset.GetFullTile(variation[x, y]);
                 else tile = tileset.GetTile(tiles[0, 0].BaseType == type,
                     tiles[1, 0].BaseType == type, tiles[2, 0].BaseType == type, tiles[2, 1].BaseType == type,

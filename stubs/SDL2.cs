@@ -453,6 +453,12 @@ namespace SDL2
 		[DllImport(nativeLibName, CallingConvention = CallingConvention.Cdecl)]
 		public static extern SDL_Keymod SDL_GetModState();
 
+		/// <summary>
+		/// The key code the current layout gives the key at a scancode.
+		/// </summary>
+		[DllImport(nativeLibName, CallingConvention = CallingConvention.Cdecl)]
+		public static extern SDL_Keycode SDL_GetKeyFromScancode(SDL_Scancode scancode);
+
 		public const uint SDL_BUTTON_LEFT = 1;
 		public const uint SDL_BUTTON_MIDDLE = 2;
 		public const uint SDL_BUTTON_RIGHT = 3;
@@ -530,6 +536,26 @@ namespace SDL2
 
 		[DllImport(nativeLibName, CallingConvention = CallingConvention.Cdecl)]
 		public static extern IntPtr SDL_GameControllerGetJoystick(IntPtr gamecontroller);
+
+		[DllImport(nativeLibName, EntryPoint = "SDL_GameControllerName", CallingConvention = CallingConvention.Cdecl)]
+		static extern IntPtr GameControllerNameNative(IntPtr gamecontroller);
+
+		/// <summary>
+		/// The name of the controller's mapping, or null when it has none.
+		/// </summary>
+		public static string SDL_GameControllerName(IntPtr gamecontroller)
+		{
+			return NativeUtf8.Decode(GameControllerNameNative(gamecontroller));
+		}
+
+		/// <summary>
+		/// The USB vendor and product ids; 0 when unknown.
+		/// </summary>
+		[DllImport(nativeLibName, CallingConvention = CallingConvention.Cdecl)]
+		public static extern ushort SDL_GameControllerGetVendor(IntPtr gamecontroller);
+
+		[DllImport(nativeLibName, CallingConvention = CallingConvention.Cdecl)]
+		public static extern ushort SDL_GameControllerGetProduct(IntPtr gamecontroller);
 
 		/// <summary>
 		/// The instance id that controller events carry in their which member.

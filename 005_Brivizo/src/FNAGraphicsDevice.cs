@@ -7,7 +7,7 @@ using Brivizo.DotNet;
 using Brivizo.OpenGL.WebGL;
 
 namespace Brivizo {
-	internal class FNAGraphicsDevice : IGraphicsDeviceProvider {
+	internal class FNAGraphicsDevice : IGraphicsDeviceProvider, IDisposable {
 		public FNAGLFunctions GLFunctions;
 		public FNAWindow Window;
 		IntPtr glContext;
@@ -115,5 +115,13 @@ namespace Brivizo {
 
 		public bool UseES3 { get { return useES3; } }
 		public bool UseANGLE { get { return useANGLE; } }
+		public bool UseCoreProfile { get { return useCoreProfile; } }
+
+		/// <summary>
+		/// Deletes the GL context, and with it every GL object made in it.
+		/// </summary>
+		public void Dispose() {
+			SDL.SDL_GL_DeleteContext(glContext);
+		}
 	}
 }

@@ -100,6 +100,7 @@ namespace Brivizo
 		{
 			if (indexBuffer != null)
 				indexBuffer.Dispose();
+			indexBuffer = null;
 		}
 
 		internal static void InitializeIndexBuffer()
@@ -174,10 +175,10 @@ namespace Brivizo
 		#endregion
 
 		#region Drawing
-		public virtual void Begin(BatchSortMode sorting = BatchSortMode.None, TextureFilter filter = TextureFilter.Linear, TextureWrap wrapping = TextureWrap.Repeat,
+		public virtual void Begin(BatchSortMode sortMode = BatchSortMode.None, TextureFilter filter = TextureFilter.Linear, TextureWrap wrapping = TextureWrap.Repeat,
 			Effect effect = null)
 		{
-			this.sortMode = sorting;
+			this.sortMode = sortMode;
 			this.filter = filter;
 			this.wrap = wrapping;
 			this.customEffect = effect;

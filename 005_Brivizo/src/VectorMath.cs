@@ -14,7 +14,7 @@ namespace Brivizo
         /// Returns radians in [-pi, pi], measured from the +X axis for Left (and any unlisted
         /// origin), shifted by a quarter or half turn for the other origins.
         /// </summary>
-        public static double GetRotation(Vector2 vector, RotationOrigin origin)
+        public static double GetRotation(this Vector2 vector, RotationOrigin origin)
         {
             switch (origin)
             {

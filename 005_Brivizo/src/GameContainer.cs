@@ -66,6 +66,8 @@ namespace Brivizo
 					SDL.SDL_Event e;
 					while (SDL.SDL_PollEvent(out e) != 0)
 						HandleEvent(ref e);
+					if (!running)
+						break;
 					CheckSize();
 					// joined with content loading: File.EmptyQueue(); File.Update();
 					// joined with audio: the audio update.

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using SDL2;
 using Xunit;
 
 namespace Brivizo.Tests.Engine
@@ -11,6 +12,7 @@ namespace Brivizo.Tests.Engine
 		{
 			public readonly List<string> Calls = new List<string>();
 			public TimeSpan LastGameTime;
+			public int QuitAt;
 
 			public CountingGame() : base("main", 96, 48) { }
 
@@ -28,11 +30,16 @@ namespace Brivizo.Tests.Engine
 			public override void Render(TimeSpan gameTime, TimeSpan elapsed)
 			{
 				Assert.Same(GraphicsDevice, GraphicsDevice.Current);
-				Assert.Equal(new Rectangle(0, 0, 96, 48), GraphicsDevice.Viewport);
+				Assert.Equal(new Rectangle(0, 0, Width, Height), GraphicsDevice.Viewport);
 				GraphicsDevice.Clear(Color.Black);
 				Calls.Add("Render");
 				if (Calls.Count == 9)
 					Close();
+				if (QuitAt == Calls.Count)
+				{
+					var quit = new SDL.SDL_Event { type = SDL.SDL_EventType.SDL_QUIT };
+					SDL.SDL_PushEvent(ref quit);
+				}
 			}
 
 			public override void Exit() { Calls.Add("Exit"); }
@@ -41,13 +48,29 @@ namespace Brivizo.Tests.Engine
 		[Fact]
 		public void RunDrivesTheGameUntilClose()
 		{
-			using (var game = new CountingGame())
+			BrivizoFramework.Init(() =>
 			{
-				game.Run();
-				Assert.Equal(new[] { "Init", "BindKeys", "LoadContent", "Update", "Render", "Update", "Render", "Update", "Render", "Exit" }, game.Calls);
-				Assert.Null(GraphicsDevice.Current);
-				Assert.Equal(96, game.Width);
-			}
+				using (var game = new CountingGame())
+				{
+					game.Run();
+					Assert.Equal(new[] { "Init", "BindKeys", "LoadContent", "Update", "Render", "Update", "Render", "Update", "Render", "Exit" }, game.Calls);
+					Assert.Null(GraphicsDevice.Current);
+					Assert.Equal(96, game.Width);
+				}
+				// Closing the window ends the frames; a new size reaches the viewport and the handlers.
+				using (var game = new CountingGame { QuitAt = 7 })
+				{
+					var sizes = new List<string>();
+					game.OnResolutionChanged += (c, w, h) => sizes.Add(w + "x" + h);
+					game.SetResolution(ScreenState.Windowed, 80, 40);
+					game.Run();
+					Assert.Equal(new[] { "Init", "BindKeys", "LoadContent", "Update", "Render", "Update", "Render", "Exit" }, game.Calls);
+					Assert.Equal(new[] { "80x40" }, sizes);
+					Assert.Equal(80, game.Width);
+				}
+				Clipboard.SetText("Brivizo ✓", false);
+				Assert.Equal("Brivizo ✓", Clipboard.Text);
+			});
 		}
 	}
 }

@@ -195,6 +195,25 @@ namespace SharpFont
 	}
 
 	/// <summary>
+	/// A box in font units (FT_BBox), y up.
+	/// </summary>
+	public struct BBox
+	{
+		public BBox(int left, int bottom, int right, int top)
+		{
+			Left = left;
+			Bottom = bottom;
+			Right = right;
+			Top = top;
+		}
+
+		public int Left;
+		public int Bottom;
+		public int Right;
+		public int Top;
+	}
+
+	/// <summary>
 	/// A FreeType library instance; faces and strokers are made from it and must be disposed
 	/// before it.
 	/// </summary>
@@ -275,6 +294,18 @@ namespace SharpFont
 		/// Baseline-to-baseline distance in font units.
 		/// </summary>
 		public short Height { get { return Record.height; } }
+
+		/// <summary>
+		/// The box around every glyph of the face, in font units.
+		/// </summary>
+		public BBox BBox
+		{
+			get
+			{
+				var record = Record;
+				return new BBox((int)record.bbox_xMin, (int)record.bbox_yMin, (int)record.bbox_xMax, (int)record.bbox_yMax);
+			}
+		}
 
 		public bool HasKerning
 		{

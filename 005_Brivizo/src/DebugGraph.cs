@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Brivizo.Collections;
 using Brivizo.Gui;

@@ -37,6 +37,11 @@ namespace Brivizo
 
 		public BuiltinAssets BuiltinAssets { get; private set; }
 
+		/// <summary>
+		/// The atlas the fonts loaded by the content manager render their glyphs into.
+		/// </summary>
+		public SpriteFontManager DefaultFontManager { get; set; }
+
 		public int BackbufferWidth { get; private set; }
 
 		public int BackbufferHeight { get; private set; }
@@ -231,7 +236,7 @@ void main()
 				pixel[0, 0, i] = 255;
 			white.SetPixelData(pixel);
 
-			// The font effect comes with the fonts.
+			// Fonts draw white atlas glyphs with the default program, so there is no font effect.
 			return new BuiltinAssets(shaders, programs, basicEffect, null, new Texture(none), new Texture(white));
 		}
 

@@ -318,6 +318,14 @@ namespace Brivizo.Gui
 			return glyph;
 		}
 
+		/// <summary>
+		/// Draws in the colour of the formatting.
+		/// </summary>
+		public void Draw(string text, Formatting formatting, double x, double y)
+		{
+			this.Draw(text, formatting, x, y, HdrColor.White);
+		}
+
 		public void Draw(string text, Formatting formatting, double x, double y, HdrColor color, bool stroke = false, 
 			HdrColor? strokeColor = null, TextSelection selection = null, Color? selectionColor = null, bool allowMarkup = true, double scale = 1)
 		{
@@ -351,6 +359,9 @@ namespace Brivizo.Gui
 		{
 			x = Calc.Floor(x);
 			y = Calc.Floor(y);
+			// An outline without colours given is black.
+			strokeTopColor = strokeTopColor ?? HdrColor.Black;
+			strokeBottomColor = strokeBottomColor ?? strokeTopColor;
 
 			if (visibleEndIndex < 0)
 			{

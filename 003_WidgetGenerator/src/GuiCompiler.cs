@@ -3,6 +3,7 @@ using System.Reflection;
 using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Brivizo.Gui.FlowLang;
 using Brivizo.Gui;
 
@@ -33,6 +34,23 @@ namespace WidgetGenerator
         public static Assembly FromFiles(string contextType, string guiNamespace, string[] assemblies, List<string> namespaces, params string[] files)
         {
             return FromFiles(contextType, guiNamespace, assemblies, namespaces, null, false, files);
+        }
+
+        /// <summary>
+        /// The .ui, .flow and .cs files under dir. A .cs file beside a .ui or .flow file of the same
+        /// name is that file's output, written anew, so it is left out.
+        /// </summary>
+        public static IEnumerable<string> SourcesIn(string dir)
+        {
+            var extensions = new[] { ".ui", ".flow", ".cs" };
+            foreach (var file in Directory.GetFiles(dir, "*", SearchOption.AllDirectories))
+            {
+                string ext = Path.GetExtension(file).ToLowerInvariant();
+                if (extensions.Contains(ext) && !(ext == ".cs" && (File.Exists(Path.ChangeExtension(file, ".ui")) || File.Exists(Path.ChangeExtension(file, ".flow")))))
+                {
+                    yield return file;
+                }
+            }
         }
 
         /// <summary>

@@ -63,7 +63,7 @@ WidgetGenerator.exe compile <contextType> <namespace> <out.dll> [-refs <assembly
                         var files = lists[CompilerArgumentState.Files];
                         foreach (var dir in lists[CompilerArgumentState.Directory])
                         {
-                            files.AddRange(SourcesIn(dir));
+                            files.AddRange(GuiCompiler.SourcesIn(dir));
                         }
                         GuiCompiler.FromFiles(words[0], words[1], lists[CompilerArgumentState.Refs], lists[CompilerArgumentState.Using], Path.GetFullPath(words[2]), false, files);
                         return 0;
@@ -99,23 +99,6 @@ WidgetGenerator.exe compile <contextType> <namespace> <out.dll> [-refs <assembly
                 }
             }
             return lists;
-        }
-
-        /// <summary>
-        /// The .ui, .flow and .cs files under dir. A .cs file beside a .ui or .flow file of the same
-        /// name is that file's output, written anew, so it is left out.
-        /// </summary>
-        private static IEnumerable<string> SourcesIn(string dir)
-        {
-            var extensions = new[] { ".ui", ".flow", ".cs" };
-            foreach (var file in Directory.GetFiles(dir, "*", SearchOption.AllDirectories))
-            {
-                string ext = Path.GetExtension(file).ToLowerInvariant();
-                if (extensions.Contains(ext) && !(ext == ".cs" && (File.Exists(Path.ChangeExtension(file, ".ui")) || File.Exists(Path.ChangeExtension(file, ".flow")))))
-                {
-                    yield return file;
-                }
-            }
         }
     }
 

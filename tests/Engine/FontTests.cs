@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Brivizo.FNAEXT;
 using Brivizo.Gui;
 using Brivizo.Text;
@@ -158,6 +159,37 @@ namespace Brivizo.Tests.Engine
 				Assert.True(kept.Invalidated);
 				Assert.NotSame(kept, manager.RequestGlyph(font, 'A', 20));
 			});
+		}
+
+		[Fact]
+		public void DebugGraphPlotsItsCountsAndLabelsThem()
+		{
+			byte[] pixels = null;
+			OneFrame.Run(device =>
+			{
+				var manager = new SpriteFontManager(device, 256, 256);
+				DebugGraph.Init(device, new MultiFont(manager, new FontCollection(Vera(manager))));
+				var graph = new DebugGraph(Color.Red, "fps");
+				graph.Update(5);
+				graph.Update(10);
+				Assert.True(graph.Size.Height > 53 + 20);
+
+				var target = new RenderTarget(DebugGraph.Width, graph.Size.Height, false);
+				using (device.SetRenderTarget(target, true))
+				{
+					graph.Render(0, 0);
+					pixels = OneFrame.ReadPixels(target);
+				}
+			});
+
+			// The newest count on the right, at full height; the one before at half of it.
+			Assert.Equal(Color.Red, OneFrame.Pixel(pixels, DebugGraph.Width, 209, 0));
+			Assert.Equal(Color.Red, OneFrame.Pixel(pixels, DebugGraph.Width, 208, 25));
+			Assert.Equal(Color.TransparentBlack, OneFrame.Pixel(pixels, DebugGraph.Width, 208, 24));
+			Assert.Equal(Color.TransparentBlack, OneFrame.Pixel(pixels, DebugGraph.Width, 207, 49));
+			// "10" and "fps" on the first line of text, "10 max" on the second.
+			var text = Ink(pixels.Skip(DebugGraph.Width * 4 * 53).ToArray(), DebugGraph.Width).Value;
+			Assert.True(text.Left < 5 && text.Right > DebugGraph.Width - 5);
 		}
 
 		[Fact]

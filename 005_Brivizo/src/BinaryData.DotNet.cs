@@ -15,6 +15,15 @@ namespace Brivizo
 		}
 
 		/// <summary>
+		/// Copies count bytes from src at srcOffset to dst at dstOffset, as Buffer.BlockCopy does with
+		/// their arrays.
+		/// </summary>
+		public static void BlockCopy(BinaryData src, int srcOffset, BinaryData dst, int dstOffset, int count)
+		{
+			System.Buffer.BlockCopy(src.buffer, srcOffset, dst.buffer, dstOffset, count);
+		}
+
+		/// <summary>
 		/// The bytes as text: Array gives decimal numbers, HexUpperCase and HexLowerCase two hex
 		/// digits each. separate puts ", " between the numbers of an array and " " between hex bytes;
 		/// prefix writes "0x" before each hex byte, and makes an array's numbers hex too; enclose puts

@@ -65,6 +65,14 @@ namespace Brivizo
 		}
 
 		/// <summary>
+		/// A context that draws into this canvas.
+		/// </summary>
+		public ICanvasContext CreateContext()
+		{
+			return new CanvasContext(bitmap);
+		}
+
+		/// <summary>
 		/// A copy of all pixels.
 		/// </summary>
 		public CanvasPixelData GetPixelData()

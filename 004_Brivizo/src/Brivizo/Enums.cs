@@ -11,7 +11,11 @@ namespace Brivizo
         Text,
         BufferedAudio,
         StreamingAudio,
-        AnimatedGif
+        AnimatedGif,
+        /// <summary>
+        /// This is an alias for AnimatedGif.
+        /// </summary>
+        Gif = AnimatedGif
     }
     public enum BinaryTextFormat
     {

@@ -98,3 +98,7 @@ namespace Brivizo.FNAEXT
         }
     }
 }
+
+// The usings above name these namespaces; nothing of them is called here.
+namespace Brivizo.Audio { }
+namespace Brivizo.Util { }

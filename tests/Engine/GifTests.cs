@@ -58,7 +58,7 @@ namespace Brivizo.Tests.Engine
 		}
 
 		[Fact]
-		public void AnimatedGifRejectsDataThatIsNoGif()
+		public void AnimatedGifRejectsNoGifAndBadImageData()
 		{
 			Assert.Throws<GifFormatException>(() => new AnimatedGif(new BinaryData(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A })));
 			// header, screen and a black 4-color table, then a 1x1 image whose first code after the

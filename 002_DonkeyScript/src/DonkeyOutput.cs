@@ -29,10 +29,14 @@ namespace DonkeyScript
             System.Console.WriteLine(String.Format(args[0].ToStringJS(), args2));
         }
 
+        /// <summary>
+        /// Like writeLine, to the debug output; a call without arguments writes nothing.
+        /// </summary>
         public static void debugWriteLine(params object[] args) {
             if (args.Length == 0)
                 return;
             if (args.Length == 1) {
+                System.Diagnostics.Debug.WriteLine(args[0].ToStringJS());
                 return;
             }
 
@@ -40,6 +44,7 @@ namespace DonkeyScript
             for(int i = 1; i < args.Length; ++i) {
                 args2[i - 1] = args[i];
             }
+            System.Diagnostics.Debug.WriteLine(String.Format(args[0].ToStringJS(), args2));
         }
     }
 }

@@ -15,8 +15,9 @@ namespace DonkeyScript {
         public static bool IsScriptItem(this Object o) {
             var type = o.GetType();
             // Matches by type name because ClearScript script-object types are checked by name and
-            // namespace here.
-            return type.Name.EndsWith("ScriptItem") && type.Namespace.StartsWith("Microsoft.ClearScript");
+            // namespace here. ClearScript 7 nests them in its ScriptItem class (V8ScriptItem+V8ScriptObject).
+            return (type.Name.EndsWith("ScriptItem") || (type.DeclaringType != null && type.DeclaringType.Name.EndsWith("ScriptItem")))
+                && type.Namespace.StartsWith("Microsoft.ClearScript");
         }
 
         public static string ToStringJS(this Object o, bool invariant = true) {

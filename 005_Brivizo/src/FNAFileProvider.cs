@@ -13,7 +13,7 @@ namespace Brivizo
 		
 			nint sdldata;
 			
-			using (var rw = new RWOps(System.IO.File.OpenRead(res.Location)))
+			using (var rw = new RWOps(File.OpenRead(res.Location)))
 			{
 				// The freesrc argument is 0, so SDL does not close the stream; the using block
 				// disposes it.

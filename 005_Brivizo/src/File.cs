@@ -94,6 +94,10 @@ namespace Brivizo {
 			throw new NotImplementedException("Unknown FileLocation type " + locType.GetName<FileLocation>() + " in File.TransformPath");
 		}
 
+		/// <summary>Loads the specified file asynchronously from AppContent; the result's Loaded tells when it is done.</summary>
+		public static FileResult<T> Load<T>(string location) where T : class, IFileResult {
+			return Load<T>(location, null, null, FileLocation.AppContent, null);
+		}
 		/// <summary>Loads the specified file asynchronously, calling onLoad when the load finishes. Loads files from AppContent by default.</summary>
 		public static FileResult<T> Load<T>(string location, FileLoadedDelegate onLoad, string name = null) where T : class, IFileResult {
 			return Load<T>(location, onLoad, null, FileLocation.AppContent, name);
@@ -328,7 +332,7 @@ namespace Brivizo {
 		/// callback is ever fired for it.
 		/// </summary>
 		static void CheckExistsFile(string file) {
-			if (!System.IO.File.Exists(file)) {
+			if (!System.IO.File.Exists(file) && !virtualFiles.ContainsKey(file)) {
 				throw new FileLoadException("File not found '" + file + "'");
 			}
 		}
@@ -357,7 +361,7 @@ namespace Brivizo {
 					finishedFiles.Enqueue(res);
 				}
 			} else {
-				if (func != null) throw new FileLoadException("TryLoad for file '" + res.Location + "' failed: could not cast second argument to FileResult");
+				if (func != null) throw new FileLoadException("TryLoad failed: could not cast second argument to FileResult");
 				if (res != null) {
 					res.Error = new FileLoadException("TryLoad for file '" + res.Location + "' failed: could not cast first argument to LoadFunc");
 					finishedFiles.Enqueue(res);
@@ -377,13 +381,32 @@ namespace Brivizo {
 			finishedFiles.Enqueue(res);
 		}
 
+		/// <summary>Opens a file, given by its full path, for reading: the virtual file of that path if there is one, else the file on disk.</summary>
+		public static Stream OpenRead(string location) {
+			var virtualFile = GetVirtualFile(location);
+			if (virtualFile == null)
+				return System.IO.File.OpenRead(location);
+			var data = virtualFile.Read();
+			return new MemoryStream(((IBinaryDataDotNet)data).Data, 0, data.Length, false);
+		}
+
+		static byte[] ReadAllBytes(string location) {
+			using (var stream = OpenRead(location))
+			using (var bytes = new MemoryStream()) {
+				stream.CopyTo(bytes);
+				return bytes.ToArray();
+			}
+		}
+
 		static void LoadBytes(FileResult res) {
-			var bytes = System.IO.File.ReadAllBytes(res.Location);
+			var bytes = ReadAllBytes(res.Location);
 			res.IntermediateValue = bytes;
 			finishedFiles.Enqueue(res);
 		}
 		static void LoadString(FileResult res) {
-			var str = System.IO.File.ReadAllText(res.Location);
+			string str;
+			using (var reader = new StreamReader(OpenRead(res.Location)))
+				str = reader.ReadToEnd();
 			res.IntermediateValue = str;
 			finishedFiles.Enqueue(res);
 		}
@@ -394,18 +417,27 @@ namespace Brivizo {
 		static readonly object musicLock = new object();
 		static void LoadSound(FileResult res) {
 			lock (musicLock) {
-				res.IntermediateValue = AudioContext.PlatformAudio.LoadSound(res.Location+AudioContext.AudioExtension);
+				// A virtual file is decoded from its bytes, which gives the Sound itself.
+				var file = res.Location+AudioContext.AudioExtension;
+				if (virtualFiles.ContainsKey(file))
+					res.IntermediateValue = AudioContext.PlatformAudio.LoadSound(null, new BinaryData(ReadAllBytes(file)), MimeTypeFromFile(file));
+				else
+					res.IntermediateValue = AudioContext.PlatformAudio.LoadSound(file);
 				finishedFiles.Enqueue(res);
 			}
 		}
 		static void LoadMusic(FileResult res) {
 			lock (musicLock) {
-				res.IntermediateValue = AudioContext.PlatformAudio.LoadMusic(res.Location+AudioContext.AudioExtension);
+				var file = res.Location+AudioContext.AudioExtension;
+				if (virtualFiles.ContainsKey(file))
+					res.IntermediateValue = AudioContext.PlatformAudio.LoadMusic(null, new BinaryData(ReadAllBytes(file)), MimeTypeFromFile(file));
+				else
+					res.IntermediateValue = AudioContext.PlatformAudio.LoadMusic(file);
 				finishedFiles.Enqueue(res);
 			}
 		}
 		static void LoadGif(FileResult res) {
-			var bytes = System.IO.File.ReadAllBytes(res.Location);
+			var bytes = ReadAllBytes(res.Location);
 			res.IntermediateValue = new AnimatedGif(new BinaryData(bytes));
 			finishedFiles.Enqueue(res);
 		}
@@ -422,12 +454,12 @@ namespace Brivizo {
 			return str;
 		}
 		static Sound BufferedAudioToSound(FileResult result) {
-			var snd = (IBufferedSound)result.IntermediateValue;
-			return new Sound(snd);
+			var snd = result.IntermediateValue as IBufferedSound;
+			return snd != null ? new Sound(snd) : (Sound)result.IntermediateValue;
 		}
 		static Music StreamingAudioToMusic(FileResult result) {
-			var strm = (IStreamedSound)result.IntermediateValue;
-			return new Music(strm);
+			var strm = result.IntermediateValue as IStreamedSound;
+			return strm != null ? new Music(strm) : (Music)result.IntermediateValue;
 		}
 		static AnimatedGif GetAnimatedGif(FileResult result) {
 			return (AnimatedGif)result.IntermediateValue;

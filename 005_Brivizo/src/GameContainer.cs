@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using Brivizo.Audio;
 using Brivizo.FNAEXT;
 using SDL2;
 
@@ -7,8 +8,9 @@ namespace Brivizo
 {
 	/// <summary>
 	/// A game in its window. A program derives from it and calls Run, which opens the window and
-	/// its graphics device, calls Init, BindKeys and LoadContent, then runs frames (events, Update,
-	/// Render, buffer swap) until Close or the window is closed, calls Exit and closes the window.
+	/// its graphics device, calls Init, BindKeys and LoadContent, then runs frames (events, file
+	/// loads, content, audio, Update, Render, buffer swap) until Close or the window is closed, calls
+	/// Exit and closes the window.
 	/// Update and Render get the time since Run started and the time since the last frame.
 	/// </summary>
 	public class GameContainer : IDisposable
@@ -51,8 +53,13 @@ namespace Brivizo
 				GraphicsDevice = new GraphicsDevice(device, width, height);
 				ApplySwapInterval();
 				Input = new InputHandler();
-				// joined with content loading: Content = new ContentManager(...);
-				// joined with audio: the AudioContext.
+				Content = new ContentManager(GraphicsDevice, "Content");
+				if (AudioContext.PlatformAudio == null)
+				{
+					FNAWindow.NoAudioHardware = SDL.SDL_Init(SDL.SDL_INIT_AUDIO) != 0;
+					AudioContext.Initialize();
+				}
+				AudioContext = new AudioContext();
 
 				running = true;
 				Init();
@@ -69,8 +76,10 @@ namespace Brivizo
 					if (!running)
 						break;
 					CheckSize();
-					// joined with content loading: File.EmptyQueue(); File.Update();
-					// joined with audio: the audio update.
+					File.EmptyQueue();
+					File.Update();
+					Content.FinalizeContent();
+					AudioContext.Update();
 					Input.Update();
 
 					var now = clock.Elapsed;
@@ -142,6 +151,11 @@ namespace Brivizo
 		void CloseWindow()
 		{
 			running = false;
+			if (Content != null)
+			{
+				Content.Dispose();
+				Content = null;
+			}
 			if (device != null)
 			{
 				SpriteBatch.DestroyIndexBuffer();
@@ -298,7 +312,15 @@ namespace Brivizo
 		/// </summary>
 		public InputHandler Input { get; private set; }
 
-		// joined with content loading: public ContentManager Content
-		// joined with audio: public AudioContext AudioContext
+		/// <summary>
+		/// The assets of the game, from the folder Content under the application's folder; from Run
+		/// on, which pumps its loading every frame, and disposed when the window closes.
+		/// </summary>
+		public ContentManager Content { get; set; }
+
+		/// <summary>
+		/// The sound managers and master volume of the game, from Run on.
+		/// </summary>
+		public AudioContext AudioContext { get; private set; }
 	}
 }

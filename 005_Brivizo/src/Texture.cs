@@ -6,15 +6,16 @@ namespace Brivizo
 	/// <summary>
 	/// An image on the graphics device. Textures are made from a Canvas, whose pixels are sent to
 	/// GL, or as the colour buffer of a RenderTarget. A texture whose canvas is kept can send a
-	/// region of it again with UpdateRegion.
+	/// region of it again with UpdateRegion. A ContentManager loads one from an image file
+	/// (LoadTexture); it has its size and pixels once Loaded.
 	/// </summary>
-	public class Texture : IDisposable
+	public class Texture : IDisposable, IAsset
 	{
 		GLTexture glTexture;
 		Canvas canvas;
 		bool premultiplyAlpha;
 		bool mipmapped;
-		readonly GraphicsDevice graphicsDevice;
+		GraphicsDevice graphicsDevice;
 		bool disposed;
 
 		protected bool renderTarget;
@@ -31,11 +32,22 @@ namespace Brivizo
 		public Texture(Canvas canvas, bool premultiplyAlpha = true, bool mipmapped = false, bool disposeCanvas = true)
 		{
 			graphicsDevice = GraphicsDevice.Current;
-			Width = canvas.Width;
-			Height = canvas.Height;
 			this.premultiplyAlpha = premultiplyAlpha;
 			this.mipmapped = mipmapped;
+			Upload(canvas, disposeCanvas);
+		}
 
+		/// <summary>
+		/// A texture that a ContentManager loads.
+		/// </summary>
+		internal Texture()
+		{
+		}
+
+		void Upload(Canvas canvas, bool disposeCanvas)
+		{
+			Width = canvas.Width;
+			Height = canvas.Height;
 			glTexture = GL.CreateTexture();
 			GL.BindTexture(GL.TEXTURE_2D, glTexture);
 			GL.TexImage2D(GL.TEXTURE_2D, 0, GL.RGBA, Width, Height, 0, GL.RGBA, GL.UNSIGNED_BYTE, GetPixels(canvas, new Rectangle(0, 0, Width, Height)));
@@ -48,6 +60,72 @@ namespace Brivizo
 				this.canvas = canvas;
 			Loaded = true;
 		}
+
+		#region IAsset
+
+		/// <summary>
+		/// The decoded image of a file, which File.Load gives a loading texture.
+		/// </summary>
+		[LoadableFrom(FileType.Canvas)]
+		class ImageFile : IFileResult
+		{
+			public readonly Canvas Canvas;
+
+			public ImageFile(Canvas canvas)
+			{
+				Canvas = canvas;
+			}
+		}
+
+		AssetLoadedHandler onLoad;
+
+		/// <summary>
+		/// Raised when the texture has loaded; a handler added to a texture already loaded is called
+		/// at once, since a texture is often shared and was loaded before.
+		/// </summary>
+		public event AssetLoadedHandler OnLoad
+		{
+			add
+			{
+				onLoad += value;
+				if (Loaded && value != null)
+					value(this);
+			}
+			remove { onLoad -= value; }
+		}
+
+		public string Name { get; private set; }
+
+		public bool Ready
+		{
+			get { return Loaded; }
+		}
+
+		/// <summary>
+		/// Reads the image file on a loading thread and makes the texture when File hands it over,
+		/// on the game's thread. args are premultiplyAlpha, mipmapped and disposeCanvas, as many as
+		/// given (defaults true, false, true).
+		/// </summary>
+		public void Load(ContentManager content, string file, string name, params object[] args)
+		{
+			graphicsDevice = content.GraphicsDevice;
+			Name = name;
+			premultiplyAlpha = args.Length > 0 ? (bool)args[0] : true;
+			mipmapped = args.Length > 1 && (bool)args[1];
+			bool disposeCanvas = args.Length > 2 ? (bool)args[2] : true;
+			File.Load<ImageFile>(file, result =>
+			{
+				Upload(((FileResult<ImageFile>)result).Value.Canvas, disposeCanvas);
+				if (onLoad != null)
+					onLoad(this);
+			});
+		}
+
+		public void FinalizeContent()
+		{
+		}
+
+		#endregion
 
 		/// <summary>
 		/// An empty texture of the given GL format and type; a render target also gets a framebuffer

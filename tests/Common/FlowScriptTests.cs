@@ -10,9 +10,9 @@ namespace Brivizo.Tests.Common
 		{
 			var from = Path.GetTempFileName();
 			var to = Path.GetTempFileName();
-			File.WriteAllText(from, source);
+			System.IO.File.WriteAllText(from, source);
 			FlowScript.CompileScript(from, to, "MyGame.Context");
-			return File.ReadAllText(to);
+			return System.IO.File.ReadAllText(to);
 		}
 
 		[Fact]

@@ -42,7 +42,7 @@ namespace Brivizo.Tests.Common
 			storage.Write("Volume", "60");
 			Assert.Equal("80", storage.ReadText("/volume"));
 			Assert.Equal("60", LocalStorage.ReadText("StorageTests/Volume"));
-			Assert.True(File.Exists(Path.Combine(folder, "LandeRel", "storage.db")));
+			Assert.True(System.IO.File.Exists(Path.Combine(folder, "LandeRel", "storage.db")));
 
 			var text = string.Concat(Enumerable.Repeat("tile 1, tile 2; ", 40)) + "é ✓";
 			storage.Write("packed", text, StorageEncoding.LZStringBase64);

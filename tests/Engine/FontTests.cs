@@ -16,7 +16,7 @@ namespace Brivizo.Tests.Engine
 
 		static SpriteFont Vera(SpriteFontManager manager, string file = "Vera.ttf")
 		{
-			return new SpriteFont(manager, new Brivizo.Font(new FNAFontProvider(File.ReadAllBytes(FontFolder + file))));
+			return new SpriteFont(manager, new Brivizo.Font(new FNAFontProvider(System.IO.File.ReadAllBytes(FontFolder + file))));
 		}
 
 		static Formatting Plain(double size, bool kerning = true)

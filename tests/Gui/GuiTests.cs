@@ -62,9 +62,9 @@ namespace TestGui {
 		{
 			var dir = Path.Combine(Path.GetTempPath(), "gui-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(dir);
-			File.WriteAllText(Path.Combine(dir, "Panel.ui"), panel);
-			File.WriteAllText(Path.Combine(dir, "Menu.flow"), Flow);
-			File.WriteAllText(Path.Combine(dir, "Gui.cs"), code);
+			System.IO.File.WriteAllText(Path.Combine(dir, "Panel.ui"), panel);
+			System.IO.File.WriteAllText(Path.Combine(dir, "Menu.flow"), Flow);
+			System.IO.File.WriteAllText(Path.Combine(dir, "Gui.cs"), code);
 			return dir;
 		}
 
@@ -173,7 +173,7 @@ namespace TestGui {
 			loader.Reload();
 			Assert.Same(first, loader.Observer);
 
-			File.WriteAllText(Path.Combine(dir, "Panel.ui"), Panel.Replace("sw:0.5", "20"));
+			System.IO.File.WriteAllText(Path.Combine(dir, "Panel.ui"), Panel.Replace("sw:0.5", "20"));
 			loader.Reload();
 			Assert.NotSame(first, loader.Observer);
 			((IGameComponent)loader.Observer).Update(TimeSpan.Zero, TimeSpan.Zero);
@@ -189,7 +189,7 @@ namespace TestGui {
 			var first = loader.Observer;
 
 			// Code that does not compile is reported, and Reload keeps the GUI.
-			File.WriteAllText(Path.Combine(dir, "Gui.cs"), Root.Replace("AddChild(", "AddChlid("));
+			System.IO.File.WriteAllText(Path.Combine(dir, "Gui.cs"), Root.Replace("AddChild(", "AddChlid("));
 			loader.Reload();
 			Assert.Same(first, loader.Observer);
 			var e = Assert.Throws<GuiCompilationException>(() => loader.LoadGui());
@@ -197,16 +197,16 @@ namespace TestGui {
 			Assert.Same(first, loader.Observer);
 
 			// So is a layout property the widget does not have.
-			File.WriteAllText(Path.Combine(dir, "Gui.cs"), Root);
-			File.WriteAllText(Path.Combine(dir, "Panel.ui"), Panel.Replace("clipContents", "clipContent"));
+			System.IO.File.WriteAllText(Path.Combine(dir, "Gui.cs"), Root);
+			System.IO.File.WriteAllText(Path.Combine(dir, "Panel.ui"), Panel.Replace("clipContents", "clipContent"));
 			e = Assert.Throws<GuiCompilationException>(() => loader.LoadGui());
 			var error = e.Errors.Single(x => !x.IsWarning);
 			Assert.EndsWith("Panel.cs", error.FileName);
 			Assert.Contains("ClipContent", error.ErrorText);
 
 			// A folder with no GUI class in it.
-			File.WriteAllText(Path.Combine(dir, "Panel.ui"), Panel);
-			File.WriteAllText(Path.Combine(dir, "Gui.cs"), "");
+			System.IO.File.WriteAllText(Path.Combine(dir, "Panel.ui"), Panel);
+			System.IO.File.WriteAllText(Path.Combine(dir, "Gui.cs"), "");
 			Assert.Throws<TypeReflectionException>(() => loader.LoadGui());
 			Assert.Same(first, loader.Observer);
 		}

@@ -51,9 +51,9 @@ namespace Game { public class Ctx : Brivizo.Gui.IGuiContext { public int Count; 
 		{
 			var dir = Path.Combine(Path.GetTempPath(), "wgen-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(dir);
-			File.WriteAllText(Path.Combine(dir, "Panel.ui"), layout);
-			File.WriteAllText(Path.Combine(dir, "Menu.flow"), Flow);
-			File.WriteAllText(Path.Combine(dir, "Runtime.cs"), Runtime);
+			System.IO.File.WriteAllText(Path.Combine(dir, "Panel.ui"), layout);
+			System.IO.File.WriteAllText(Path.Combine(dir, "Menu.flow"), Flow);
+			System.IO.File.WriteAllText(Path.Combine(dir, "Runtime.cs"), Runtime);
 			return dir;
 		}
 
@@ -72,7 +72,7 @@ namespace Game { public class Ctx : Brivizo.Gui.IGuiContext { public int Count; 
 			var dir = Folder(Layout);
 			string errors;
 			Assert.Equal(0, Run(out errors, "generate", "Game.Ctx", "Game.Gui", Path.Combine(dir, "Panel.ui"), Path.Combine(dir, "Runtime.cs"), "-using", "Brivizo.Gui"));
-			var code = File.ReadAllText(Path.Combine(dir, "Panel.cs"));
+			var code = System.IO.File.ReadAllText(Path.Combine(dir, "Panel.cs"));
 			Assert.Contains("using Brivizo.Gui;", code);
 			Assert.Contains("public class Panel : Widget {", code);
 			Assert.Contains("this.Width = Screen.Width * 0.5;", code);
@@ -87,7 +87,7 @@ namespace Game { public class Ctx : Brivizo.Gui.IGuiContext { public int Count; 
 		{
 			var dir = Folder(Layout);
 			// Left over from an earlier run: written anew from Panel.ui, not compiled as it is.
-			File.WriteAllText(Path.Combine(dir, "Panel.cs"), "stale");
+			System.IO.File.WriteAllText(Path.Combine(dir, "Panel.cs"), "stale");
 			var dll = Path.Combine(dir, "Gui.dll");
 			string errors;
 			Assert.Equal(0, Run(out errors, "compile", "Game.Ctx", "Game.Gui", dll, "-using", "Brivizo.Gui", "-directory", dir));
@@ -113,7 +113,7 @@ namespace Game { public class Ctx : Brivizo.Gui.IGuiContext { public int Count; 
 			Assert.Contains("Colour", error.ErrorText);
 
 			string errors;
-			File.WriteAllText(Path.Combine(dir, "Panel.ui"), "{\"class\": \"Panel\", \"properties\": {\"text\": {\"type\": \"lua\"}}}");
+			System.IO.File.WriteAllText(Path.Combine(dir, "Panel.ui"), "{\"class\": \"Panel\", \"properties\": {\"text\": {\"type\": \"lua\"}}}");
 			Assert.Equal(1, Run(out errors, "generate", "Game.Ctx", "Game.Gui", files[0]));
 			Assert.Contains("unrecognized 'type' property: 'lua'", errors);
 			Assert.Equal(1, Run(out errors, "compile", "Game.Ctx"));

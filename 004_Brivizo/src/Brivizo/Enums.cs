@@ -15,7 +15,11 @@ namespace Brivizo
         /// <summary>
         /// This is an alias for AnimatedGif.
         /// </summary>
-        Gif = AnimatedGif
+        Gif = AnimatedGif,
+        GIF = AnimatedGif,
+        Sound = BufferedAudio,
+        Music = StreamingAudio,
+        JSON = Text
     }
     public enum BinaryTextFormat
     {

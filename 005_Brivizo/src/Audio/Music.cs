@@ -1,15 +1,33 @@
 namespace Brivizo.Audio
 {
 	/// <summary>
-	/// A track streamed while it plays; playing it again restarts it.
+	/// A track streamed while it plays; playing it again restarts it. File.Load gives one from a
+	/// music file named without its audio extension, and a ContentManager loads one as an asset
+	/// (LoadMusic).
 	/// </summary>
-	public class Music
+	[LoadableFrom(FileType.Music)]
+	public class Music : IFileResult, IAsset
 	{
-		readonly IStreamedSound sound;
+		IStreamedSound sound;
 
 		public Music(IStreamedSound sound)
 		{
 			this.sound = sound;
+		}
+
+		/// <summary>
+		/// Shares the stream of another.
+		/// </summary>
+		public Music(Music music)
+			: this(music.sound)
+		{
+		}
+
+		/// <summary>
+		/// Music that a ContentManager loads.
+		/// </summary>
+		internal Music()
+		{
 		}
 
 		public void Play(double volume, bool loop = false)
@@ -26,5 +44,43 @@ namespace Brivizo.Audio
 		{
 			sound.AttachToManager(manager);
 		}
+
+		#region IAsset
+
+		public event AssetLoadedHandler OnLoad;
+
+		public string Name { get; private set; }
+
+		public bool Loaded { get; private set; }
+
+		public bool Ready
+		{
+			get { return Loaded; }
+		}
+
+		/// <summary>
+		/// Opens the file on a loading thread; args may hold the AudioManager the music is attached
+		/// to once loaded.
+		/// </summary>
+		public void Load(ContentManager content, string file, string name, params object[] args)
+		{
+			Name = name;
+			var manager = args.Length > 0 ? (AudioManager)args[0] : null;
+			File.Load<Music>(file, result =>
+			{
+				sound = ((FileResult<Music>)result).Value.sound;
+				if (manager != null)
+					AttachToManager(manager);
+				Loaded = true;
+				if (OnLoad != null)
+					OnLoad(this);
+			});
+		}
+
+		public void FinalizeContent()
+		{
+		}
+
+		#endregion
 	}
 }

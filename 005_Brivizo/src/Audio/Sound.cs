@@ -1,15 +1,33 @@
 namespace Brivizo.Audio
 {
 	/// <summary>
-	/// A sound effect held in memory; every Play starts an instance of its own.
+	/// A sound effect held in memory; every Play starts an instance of its own. File.Load gives one
+	/// from a sound file named without its audio extension, and a ContentManager loads one as an
+	/// asset (LoadSound).
 	/// </summary>
-	public class Sound
+	[LoadableFrom(FileType.Sound)]
+	public class Sound : IFileResult, IAsset
 	{
-		readonly IBufferedSound sound;
+		IBufferedSound sound;
 
 		public Sound(IBufferedSound sound)
 		{
 			this.sound = sound;
+		}
+
+		/// <summary>
+		/// Shares the decoded sound of another.
+		/// </summary>
+		public Sound(Sound sound)
+			: this(sound.sound)
+		{
+		}
+
+		/// <summary>
+		/// A sound that a ContentManager loads.
+		/// </summary>
+		internal Sound()
+		{
 		}
 
 		/// <summary>
@@ -24,5 +42,43 @@ namespace Brivizo.Audio
 		{
 			sound.AttachToManager(manager);
 		}
+
+		#region IAsset
+
+		public event AssetLoadedHandler OnLoad;
+
+		public string Name { get; private set; }
+
+		public bool Loaded { get; private set; }
+
+		public bool Ready
+		{
+			get { return Loaded; }
+		}
+
+		/// <summary>
+		/// Decodes the file on a loading thread; args may hold the AudioManager the sound is attached
+		/// to once loaded.
+		/// </summary>
+		public void Load(ContentManager content, string file, string name, params object[] args)
+		{
+			Name = name;
+			var manager = args.Length > 0 ? (AudioManager)args[0] : null;
+			File.Load<Sound>(file, result =>
+			{
+				sound = ((FileResult<Sound>)result).Value.sound;
+				if (manager != null)
+					AttachToManager(manager);
+				Loaded = true;
+				if (OnLoad != null)
+					OnLoad(this);
+			});
+		}
+
+		public void FinalizeContent()
+		{
+		}
+
+		#endregion
 	}
 }

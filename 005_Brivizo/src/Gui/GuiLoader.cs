@@ -84,7 +84,7 @@ namespace Brivizo.Gui
 
 		private Dictionary<string, DateTime> ReadSources()
 		{
-			return GuiCompiler.SourcesIn(folder).ToDictionary(file => file, file => File.GetLastWriteTimeUtc(file));
+			return GuiCompiler.SourcesIn(folder).ToDictionary(file => file, file => System.IO.File.GetLastWriteTimeUtc(file));
 		}
 
 		private T CreateGui(Assembly assembly)

@@ -107,7 +107,7 @@ namespace Brivizo.Scripting
 		public void LoadScript(string file)
 		{
 			if (scriptCollection.IsReadOnly)
-				throw LuaScriptCollection.ReadOnlyException ();
+				throw JSScriptCollection.ReadOnlyException ();
 
 			_LoadScript (file);
 		}

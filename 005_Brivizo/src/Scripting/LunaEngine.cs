@@ -421,10 +421,4 @@ namespace Brivizo.Scripting
 			}
 		}
 	}
-
-	[DefaultMemberReflectability(MemberReflectability.PublicAndProtected)]
-	public class ScriptManifest
-	{
-		public ReflectableList<String> Files { get; set; }
-	}
 }

@@ -1,0 +1,16 @@
+namespace Brivizo.Text
+{
+	/// <summary>
+	/// The text of a file, as File.Load gives it.
+	/// </summary>
+	[LoadableFrom(FileType.Text)]
+	public class TextFile : IFileResult
+	{
+		public TextFile(string contents)
+		{
+			Contents = contents;
+		}
+
+		public string Contents { get; private set; }
+	}
+}

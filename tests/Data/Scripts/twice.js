@@ -1,0 +1,3 @@
+{
+	run: function (x) { return Calc.Floor(x * 2.5); }
+}

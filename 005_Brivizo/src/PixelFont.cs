@@ -222,10 +222,10 @@ namespace Brivizo {
 			screenString.Draw(pos, HdrColor.White, stroke, strokeColor ?? color, null, null, new TextAlign(hAlign, vAlign), visibleStartIndex, visibleEndIndex < 0 ? text.Length : visibleEndIndex);
 		}
 		public void DrawAligned(string text, int x, int y, Color color, HAlign hAlign, VAlign vAlign, int size = 1, bool allowMarkup = false, int visibleStartIndex = 0, int visibleEndIndex = -1, bool stroke = true, Color? strokeColor = null) {
-			DrawAligned(text, new Vector2(x, y), color, hAlign, vAlign, size, allowMarkup, visibleStartIndex, visibleEndIndex);
+			DrawAligned(text, new Vector2(x, y), color, hAlign, vAlign, size, allowMarkup, visibleStartIndex, visibleEndIndex, stroke, strokeColor);
 		}
 		public void DrawAligned(string text, Vector2 pos, Color color, HAlign hAlign, VAlign vAlign, int size = 1, bool allowMarkup = false, int visibleStartIndex = 0, int visibleEndIndex = -1, bool stroke = true, Color? strokeColor = null) {
-			DrawInto(text, new Rectangle(Calc.Round(pos.X), Calc.Round(pos.Y), 0, 0), color, hAlign, vAlign, size, allowMarkup, visibleStartIndex, visibleEndIndex, false, true);
+			DrawInto(text, new Rectangle(Calc.Round(pos.X), Calc.Round(pos.Y), 0, 0), color, hAlign, vAlign, size, allowMarkup, visibleStartIndex, visibleEndIndex, false, stroke, strokeColor);
 		}
 		public void Draw(string text, int index, int length, Formatting formatting, double scale, double x, double y, HdrColor topColor, HdrColor bottomColor, bool stroke = false, HdrColor? strokeTopColor = null, HdrColor? strokeBottomColor = null, TextSelection selection = null, Color? selectionColor = null, bool allowMarkup = true, int visibleStartIndex = 0, int visibleEndIndex = -1) {
 			// The scale passed in is ignored; the integer formatting size is the only scale.
@@ -454,7 +454,7 @@ namespace Brivizo {
 				while (codePoints.MoveNext()) {
 					var character = codePoints.Current;
 					if (!character.IsNonPrintableControl()) {
-						var advance = GetGlyphMetrics(character, formatting, 1).AdvanceWidth;
+						var advance = GetGlyphMetrics(character, 1, 1, formatting.Bold, formatting.Italic).AdvanceWidth;
 						if (formatting.Kerning && codePoints.Next > 0) {
 							var kerning = GetKerning(character, codePoints.Next, formatting, 1);
 							if (kerning != 0)

@@ -1,4 +1,7 @@
+using System.IO;
+using Brivizo.FNAEXT;
 using Brivizo.Text;
+using SharpFont;
 
 namespace Brivizo
 {
@@ -7,21 +10,77 @@ namespace Brivizo
 	/// SpriteFontManager, a line at a time, without markup. Positions are on the baseline; sizes in
 	/// pixels per em. A FontCollection takes up to four of them as the styles of a MultiFont.
 	/// </summary>
-	public class SpriteFont
+	public class SpriteFont : IAsset
 	{
-		public SpriteFont(SpriteFontManager manager, Font font)
+		/// <summary>
+		/// The bytes of a font file, which File.Load gives a loading font.
+		/// </summary>
+		[LoadableFrom(FileType.Binary)]
+		class FontFile : IFileResult
 		{
-			Manager = manager;
-			Font = font;
+			public readonly byte[] Data;
+
+			public FontFile(BinaryData data)
+			{
+				Data = ((IBinaryDataDotNet)data).Data;
+			}
+		}
+
+		/// <summary>
+		/// A font that a ContentManager loads.
+		/// </summary>
+		SpriteFont()
+		{
 		}
 
 		public SpriteFontManager Manager { get; private set; }
 
+		/// <summary>
+		/// The face, once loaded.
+		/// </summary>
 		public Font Font { get; private set; }
+
+		public string Name { get; private set; }
 
 		public bool Loaded
 		{
 			get { return Font != null; }
+		}
+
+		public bool Ready
+		{
+			get { return Loaded; }
+		}
+
+		public event AssetLoadedHandler OnLoad;
+
+		/// <summary>
+		/// Reads the file on a loading thread; the face is made when File hands it over, on the
+		/// game's thread. args are the SpriteFontManager and the scale of every size (default 1). A
+		/// file FreeType can't read fails there with FileLoadException.
+		/// </summary>
+		public void Load(ContentManager content, string file, string name, params object[] args)
+		{
+			Name = name;
+			Manager = (SpriteFontManager)args[0];
+			var scale = args.Length > 1 ? System.Convert.ToDouble(args[1]) : 1;
+			File.Load<FontFile>(file, result =>
+			{
+				try
+				{
+					Font = new Font(new FNAFontProvider(((FileResult<FontFile>)result).Value.Data), scale);
+				}
+				catch (FreeTypeException e)
+				{
+					throw new FileLoadException("The font '" + file + "' could not be read: " + e.Message, file, e);
+				}
+				if (OnLoad != null)
+					OnLoad(this);
+			});
+		}
+
+		public void FinalizeContent()
+		{
 		}
 
 		/// <summary>

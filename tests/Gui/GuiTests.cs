@@ -16,6 +16,7 @@ namespace Brivizo.Tests.Gui
 	public class GuiTestContext : IGuiContext
 	{
 		public GraphicsDevice GraphicsDevice { get; set; }
+		public ContentManager Content { get; set; }
 		public SubTexture Texture;
 		public int Count;
 	}

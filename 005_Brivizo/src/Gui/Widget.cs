@@ -18,6 +18,7 @@ namespace Brivizo.Gui
 		private readonly List<DelegateWrapper<Action<IGuiContext>>> layoutCallbacks = new List<DelegateWrapper<Action<IGuiContext>>>();
 		private readonly List<DelegateWrapper<Action<IGuiContext>>> renderCallbacks = new List<DelegateWrapper<Action<IGuiContext>>>();
 		private bool renderedByParent;
+		private IGuiContext layoutContext;
 
 		/// <summary>
 		/// parent is null for a widget at the top of a tree.
@@ -169,8 +170,26 @@ namespace Brivizo.Gui
 			}
 		}
 
+		/// <summary>
+		/// The game's content manager: that of the context the widget was last laid out with, or
+		/// else of the nearest widget above it (or its manager) that was; null before any layout.
+		/// </summary>
+		protected ContentManager Content
+		{
+			get
+			{
+				if (layoutContext != null)
+				{
+					return layoutContext.Content;
+				}
+				var above = parent as Widget ?? Manager as Widget;
+				return above != null ? above.Content : null;
+			}
+		}
+
 		public virtual void Layout(IGuiContext context)
 		{
+			layoutContext = context;
 			LayoutSelf(context);
 			foreach (var callback in layoutCallbacks)
 			{

@@ -146,19 +146,19 @@ namespace Brivizo.Tests.ShardsGame
 			var file = Path.GetTempFileName();
 			try
 			{
-				File.WriteAllText(file, "{ \"image\": \"a.png\", \"bits\": { \"top\": 1, \"topLeft\": 2 }, \"tiles\": [ { \"source\": { \"x\": 4, \"y\": 5, \"width\": 6, \"height\": 7 }, \"indices\": [1] } ] }");
+				System.IO.File.WriteAllText(file, "{ \"image\": \"a.png\", \"bits\": { \"top\": 1, \"topLeft\": 2 }, \"tiles\": [ { \"source\": { \"x\": 4, \"y\": 5, \"width\": 6, \"height\": 7 }, \"indices\": [1] } ] }");
 				Assert.Equal(new Rectangle(4, 5, 6, 7), new RegionTileset(file).GetTile(false, true, false, false, false, false, false, false));
 				foreach (var bad in new[] { "[1]", "{ \"image\": \"a.png\" }", "{ \"image\": 1, \"tiles\": [] }",
 					"{ \"image\": \"a.png\", \"tiles\": [ { \"source\": { \"x\": 0, \"y\": 0, \"width\": 32 }, \"indices\": [1] } ] }",
 					"{ \"image\": \"a.png\", \"tiles\": [ { \"source\": { \"x\": 0, \"y\": 0, \"width\": 32, \"height\": 32 }, \"indices\": [256] } ] }" })
 				{
-					File.WriteAllText(file, bad);
+					System.IO.File.WriteAllText(file, bad);
 					Assert.Throws<TilesetJsonException>(() => new RegionTileset(file));
 				}
 			}
 			finally
 			{
-				File.Delete(file);
+				System.IO.File.Delete(file);
 			}
 		}
 	}

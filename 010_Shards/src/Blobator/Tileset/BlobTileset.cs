@@ -37,7 +37,7 @@ namespace Blobator.Tileset {
         public static Dictionary<string, dynamic> FromFile(string path) {
             object json;
             try {
-                json = Json.Parse(File.ReadAllText(path), true);
+                json = Json.Parse(System.IO.File.ReadAllText(path), true);
             } catch (InvalidJsonException ex) {
                 throw new TilesetJsonException("Invalid tileset JSON in " + path, ex);
             }

@@ -4,7 +4,7 @@ using Brivizo.FNAEXT;
 namespace Brivizo
 {
 	/// <summary>
-	/// Where every program starts: Init readies the platform (SDL, the clipboard) and then runs the
+	/// Where every program starts: Init readies the platform (SDL, the clipboard, key names) and then runs the
 	/// program, which opens its GameContainer.
 	/// </summary>
 	public static class BrivizoFramework
@@ -13,7 +13,7 @@ namespace Brivizo
 		{
 			FNAPlatformEXT.Init();
 			Clipboard.Init();
-			// joined with input: KeyExtensions.PlatformInputProvider = ...;
+			KeyExtensions.PlatformInputProvider = new Brivizo.Input.SDLInputProvider();
 			onReady();
 		}
 	}

@@ -215,7 +215,8 @@ namespace Brivizo.Tests.ShardsGame
 						var edges = new[] { around[1], around[3], around[4], around[6] };
 						if (around.All(t => t.BaseType == centre))
 							plain = plain ?? new[] { x, y };
-						else if (edges.Any(t => Array.IndexOf(drawn, t.BaseType) > Array.IndexOf(drawn, centre)))
+						// A terrain on all eight sides draws its full tile over the centre instead.
+						else if (edges.Any(t => Array.IndexOf(drawn, t.BaseType) > Array.IndexOf(drawn, centre) && !around.All(a => a.BaseType == t.BaseType)))
 							border = border ?? new[] { x, y };
 					}
 				if (plain != null && border != null)

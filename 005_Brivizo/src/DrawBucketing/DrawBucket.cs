@@ -213,6 +213,10 @@ namespace Brivizo.DrawBucketing
                     #endregion
                 }
 
+                // Calls merged so far whose merge the batch's end cuts off are drawn by the last of them.
+                if (indexCount != 0)
+                    drawCalls.Add(new BucketBatchCall(indexOffset, indexCount, index - 1));
+
                 // Report the batch
                 yield return new BucketBatch(vertexData, indexData, drawCalls);
 

@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Text;
+using Brivizo.Vertices;
 
 namespace Brivizo.OpenGL.WebGL
 {
@@ -213,6 +214,21 @@ namespace Brivizo.OpenGL.WebGL
 			CheckSize(size, data.Length);
 			fixed (byte* p = data)
 				Functions.glBufferSubData(target, (IntPtr)offset, (IntPtr)size, p);
+		}
+
+		/// <inheritdoc cref="BufferSubData(int, int, int, float[])"/>
+		public static void BufferSubData(int target, int offset, int size, VertexBufferData data)
+		{
+			BufferSubData(target, offset, size, data.Data);
+		}
+
+		/// <inheritdoc cref="BufferSubData(int, int, int, float[])"/>
+		public static void BufferSubData(int target, int offset, int size, IndexBufferData data)
+		{
+			if (data.Type == IndexBufferType.UInt16)
+				BufferSubData(target, offset, size, data.UInt16Data);
+			else
+				BufferSubData(target, offset, size, data.UInt32Data);
 		}
 
 		/// <summary>

@@ -1,5 +1,9 @@
 namespace Brivizo
 {
+	/// <summary>
+	/// The static form of the enum helpers some callers name by class; the work is done by
+	/// System.ObjectExtensions.
+	/// </summary>
 	public static class EnumExtensions
 	{
 		/// <summary>
@@ -7,7 +11,7 @@ namespace Brivizo
 		/// </summary>
 		public static string GetName<T>(T value) where T : struct
 		{
-			return value.ToString();
+			return System.ObjectExtensions.GetName(value);
 		}
 	}
 }

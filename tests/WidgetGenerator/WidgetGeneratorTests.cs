@@ -3,43 +3,18 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Brivizo.Gui;
+using Brivizo.Tests.Engine;
 using WidgetGenerator;
 using Xunit;
 
 namespace Brivizo.Tests.WidgetGeneratorTests
 {
+	[Collection("Window")]
 	public class WidgetGeneratorTests
 	{
-		// The engine's GUI types are not built yet: this stands in for them, for the generated code to compile against.
-		const string Runtime = @"using System; using System.Collections.Generic;
-namespace Brivizo.Gui {
-	public interface IGuiContext { }
-	public interface IWidget { void AddChild(string name, IWidget child); Dictionary<string, IWidget> Children { get; } void Layout(IGuiContext context); }
-	public interface ICodeGeneratedWidget { void AddLayoutCallback(DelegateWrapper<Action<IGuiContext>> d); void AddRenderCallback(DelegateWrapper<Action<IGuiContext>> d); }
-	public class DelegateWrapper<T> { public T Del; public DelegateWrapper(T del, object owner) { Del = del; } }
-	public static class Screen { public static double X = 0, Y = 0, Width = 640, Height = 480, Right = 640, Bottom = 480; }
-	public class Widget : IWidget, ICodeGeneratedWidget {
-		List<Action<IGuiContext>> layouts = new List<Action<IGuiContext>>();
-		Dictionary<string, IWidget> children = new Dictionary<string, IWidget>();
-		public double X, Y, Width, Height;
-		public double Right { get { return X + Width; } }
-		public Widget(IWidget parent) { }
-		public Dictionary<string, IWidget> Children { get { return children; } }
-		public void AddChild(string name, IWidget child) { children[name] = child; }
-		public void AddLayoutCallback(DelegateWrapper<Action<IGuiContext>> d) { layouts.Add(d.Del); }
-		public void AddRenderCallback(DelegateWrapper<Action<IGuiContext>> d) { }
-		public virtual void Layout(IGuiContext context) { foreach (var l in layouts) l(context); foreach (var c in children.Values) c.Layout(context); }
-		public virtual void Render(IGuiContext context) { }
-		public static Widget Create(string type, IWidget parent) { return null; }
-	}
-}
-namespace Brivizo.Gui.FlowLang {
-	public class FlowState { public void Push(FlowItem view) { } }
-	public class FlowAction { public FlowAction(Type view, bool dialog) { } public FlowAction(Action<FlowState, object> func) { } public FlowItem CreateView(FlowState s, object c) { return null; } }
-	public class FlowItem { public Dictionary<string, FlowAction> Actions = new Dictionary<string, FlowAction>(); public FlowItem(string name, Widget widget) { } }
-}
-namespace Game { public class Ctx : Brivizo.Gui.IGuiContext { public int Count; } }
-";
+		// The generated widgets compile against the engine's GUI types; the context is the GUI tests' own.
+		static readonly string[] References = { typeof(Widget).Assembly.Location, typeof(Color).Assembly.Location, typeof(Brivizo.Tests.Gui.GuiTestContext).Assembly.Location };
+		const string Context = "Brivizo.Tests.Gui.GuiTestContext";
 
 		const string Layout = @"{""class"": ""Panel"", ""properties"": {""width"": ""sw:0.5"", ""children"": [
 	{""name"": ""a"", ""x"": 8, ""width"": ""pw:0.5"", ""children"": [{""name"": ""b"", ""children"": [{""name"": ""c"", ""x"": 3, ""children"": [{""name"": ""d"", ""x"": ""px:+2""}]}]}]},
@@ -53,7 +28,6 @@ namespace Game { public class Ctx : Brivizo.Gui.IGuiContext { public int Count; 
 			Directory.CreateDirectory(dir);
 			System.IO.File.WriteAllText(Path.Combine(dir, "Panel.ui"), layout);
 			System.IO.File.WriteAllText(Path.Combine(dir, "Menu.flow"), Flow);
-			System.IO.File.WriteAllText(Path.Combine(dir, "Runtime.cs"), Runtime);
 			return dir;
 		}
 
@@ -71,7 +45,7 @@ namespace Game { public class Ctx : Brivizo.Gui.IGuiContext { public int Count; 
 		{
 			var dir = Folder(Layout);
 			string errors;
-			Assert.Equal(0, Run(out errors, "generate", "Game.Ctx", "Game.Gui", Path.Combine(dir, "Panel.ui"), Path.Combine(dir, "Runtime.cs"), "-using", "Brivizo.Gui"));
+			Assert.Equal(0, Run(out errors, new[] { "generate", Context, "Game.Gui", Path.Combine(dir, "Panel.ui"), "-assemblies" }.Concat(References).Concat(new[] { "-using", "Brivizo.Gui" }).ToArray()));
 			var code = System.IO.File.ReadAllText(Path.Combine(dir, "Panel.cs"));
 			Assert.Contains("using Brivizo.Gui;", code);
 			Assert.Contains("public class Panel : Widget {", code);
@@ -90,15 +64,16 @@ namespace Game { public class Ctx : Brivizo.Gui.IGuiContext { public int Count; 
 			System.IO.File.WriteAllText(Path.Combine(dir, "Panel.cs"), "stale");
 			var dll = Path.Combine(dir, "Gui.dll");
 			string errors;
-			Assert.Equal(0, Run(out errors, "compile", "Game.Ctx", "Game.Gui", dll, "-using", "Brivizo.Gui", "-directory", dir));
+			Assert.Equal(0, Run(out errors, new[] { "compile", Context, "Game.Gui", dll, "-refs" }.Concat(References).Concat(new[] { "-using", "Brivizo.Gui", "-directory", dir }).ToArray()));
 
 			var assembly = Assembly.LoadFrom(dll);
 			Assert.NotNull(assembly.GetType("FlowLang.Generated.Menu"));
 			dynamic panel = Activator.CreateInstance(assembly.GetType("Game.Gui.Panel"), new object[] { null });
-			panel.Layout((dynamic)Activator.CreateInstance(assembly.GetType("Game.Ctx")));
-			Assert.Equal(320.0, (double)panel.Width);
-			Assert.Equal(160.0, (double)panel.Children["a"].Width);
-			Assert.Equal(169.0, (double)panel.Children["e"].X);
+			// Laid out in the 64x64 window of the test game, which the screen's size comes from.
+			OneFrame.Run(device => panel.Layout(new Brivizo.Tests.Gui.GuiTestContext { GraphicsDevice = device }));
+			Assert.Equal(32.0, (double)panel.Width);
+			Assert.Equal(16.0, (double)panel.Children["a"].Width);
+			Assert.Equal(25.0, (double)panel.Children["e"].X);
 			Assert.Equal(5.0, (double)panel.Children["a"].Children["b"].Children["c"].Children["d"].X);
 		}
 
@@ -106,17 +81,17 @@ namespace Game { public class Ctx : Brivizo.Gui.IGuiContext { public int Count; 
 		public void ErrorsAreReportedAsCompilationErrors()
 		{
 			var dir = Folder(Layout.Replace("\"x\": 8", "\"colour\": 8"));
-			var files = new[] { "Panel.ui", "Runtime.cs" }.Select(f => Path.Combine(dir, f)).ToArray();
-			var e = Assert.Throws<GuiCompilationException>(() => GuiCompiler.FromFiles("Game.Ctx", "Game.Gui", new string[0], new System.Collections.Generic.List<string> { "Brivizo.Gui" }, files));
+			var files = new[] { Path.Combine(dir, "Panel.ui") };
+			var e = Assert.Throws<GuiCompilationException>(() => GuiCompiler.FromFiles(Context, "Game.Gui", References, new System.Collections.Generic.List<string> { "Brivizo.Gui" }, files));
 			var error = e.Errors.Single(x => !x.IsWarning);
 			Assert.EndsWith("Panel.cs", error.FileName);
 			Assert.Contains("Colour", error.ErrorText);
 
 			string errors;
 			System.IO.File.WriteAllText(Path.Combine(dir, "Panel.ui"), "{\"class\": \"Panel\", \"properties\": {\"text\": {\"type\": \"lua\"}}}");
-			Assert.Equal(1, Run(out errors, "generate", "Game.Ctx", "Game.Gui", files[0]));
+			Assert.Equal(1, Run(out errors, "generate", Context, "Game.Gui", files[0]));
 			Assert.Contains("unrecognized 'type' property: 'lua'", errors);
-			Assert.Equal(1, Run(out errors, "compile", "Game.Ctx"));
+			Assert.Equal(1, Run(out errors, "compile", Context));
 			Assert.Contains("WidgetGenerator.exe compile <contextType>", errors);
 		}
 	}

@@ -170,6 +170,12 @@ namespace SDL2
 		[DllImport(nativeLibName, CallingConvention = CallingConvention.Cdecl)]
 		public static extern int SDL_GetDisplayMode(int displayIndex, int modeIndex, out SDL_DisplayMode mode);
 
+		/// <summary>
+		/// The display that holds the window's centre, or a negative error code.
+		/// </summary>
+		[DllImport(nativeLibName, CallingConvention = CallingConvention.Cdecl)]
+		public static extern int SDL_GetWindowDisplayIndex(IntPtr window);
+
 		#endregion
 
 		#region OpenGL (SDL_video.h)

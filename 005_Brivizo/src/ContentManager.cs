@@ -69,7 +69,11 @@ namespace Brivizo
 			return asset;
 		}
 
-		public Texture LoadTexture(string file, bool premultiplyAlpha = true, bool mipmapped = false, bool disposeCanvas = true)
+		/// <summary>
+		/// wrap tells that the texture is drawn repeating; desktop GL repeats textures of any size,
+		/// so it asks for nothing more.
+		/// </summary>
+		public Texture LoadTexture(string file, bool premultiplyAlpha = true, bool mipmapped = false, bool disposeCanvas = true, bool wrap = false)
 		{
 			return Load<Texture>(file, premultiplyAlpha, mipmapped, disposeCanvas);
 		}
@@ -88,6 +92,14 @@ namespace Brivizo
 		public Music LoadMusic(string name, AudioManager manager)
 		{
 			return Load<Music>(name, manager);
+		}
+
+		/// <summary>
+		/// The texts of a language from its CSV file (see GameLanguage).
+		/// </summary>
+		public Localization.GameLanguage LoadLanguage(string file)
+		{
+			return Load<Localization.GameLanguage>(file);
 		}
 
 		/// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using Brivizo.Audio;
 using Brivizo.FNAEXT;
@@ -60,6 +61,7 @@ namespace Brivizo
 					AudioContext.Initialize();
 				}
 				AudioContext = new AudioContext();
+				VideoContext = new Video.VideoContext();
 
 				running = true;
 				Init();
@@ -322,5 +324,35 @@ namespace Brivizo
 		/// The sound managers and master volume of the game, from Run on.
 		/// </summary>
 		public AudioContext AudioContext { get; private set; }
+
+		/// <summary>
+		/// The master volume of the game's videos, from Run on.
+		/// </summary>
+		public Video.VideoContext VideoContext { get; private set; }
+
+		/// <summary>
+		/// The display modes of the monitor that shows the window.
+		/// </summary>
+		public IEnumerable<Size> SupportedResolutions
+		{
+			get
+			{
+				int display = MonitorIndex;
+				for (int i = 0; i < SDL.SDL_GetNumDisplayModes(display); i++)
+				{
+					SDL.SDL_DisplayMode mode;
+					if (SDL.SDL_GetDisplayMode(display, i, out mode) == 0)
+						yield return new Size(mode.w, mode.h);
+				}
+			}
+		}
+
+		/// <summary>
+		/// The monitor that shows the window, 0 before Run.
+		/// </summary>
+		public int MonitorIndex
+		{
+			get { return window == null ? 0 : Math.Max(0, SDL.SDL_GetWindowDisplayIndex(window.Window.Handle)); }
+		}
 	}
 }

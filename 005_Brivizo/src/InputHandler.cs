@@ -108,6 +108,31 @@ namespace Brivizo
 			return GetSlot(index).Gamepad;
 		}
 
+		/// <summary>
+		/// The picture of a gamepad button in a prompt of that category: the content's
+		/// Input/Category/Button.png (as Input/XBox360/Y.png), or null when the content has none.
+		/// </summary>
+		public static Texture GetTexture(ContentManager content, InputCategory category, GamepadButtons button)
+		{
+			return GetTexture(content, "Input/" + category + "/" + button + ".png");
+		}
+
+		/// <summary>
+		/// The picture of a key: the content's Input/Keyboard/Key.png (as Input/Keyboard/U.png), or
+		/// null when the content has none.
+		/// </summary>
+		public static Texture GetTexture(ContentManager content, Key key)
+		{
+			return GetTexture(content, "Input/Keyboard/" + key + ".png");
+		}
+
+		static Texture GetTexture(ContentManager content, string name)
+		{
+			name = Platform.NormalizePath(name);
+			var path = File.TransformPath(content.ContentRoot + Platform.PathSeparator + name, FileLocation.AppContent);
+			return System.IO.File.Exists(path) ? content.LoadTexture(name) : null;
+		}
+
 		public void SetDeadzoneProcessing(DeadzoneProcessingStyle style)
 		{
 			deadzoneProcessing = style;

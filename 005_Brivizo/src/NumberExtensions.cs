@@ -17,6 +17,19 @@ namespace Brivizo
 			return Calc.Ceiling(value);
 		}
 
+		public static int Floor(this double value)
+		{
+			return Calc.Floor(value);
+		}
+
+		/// <summary>
+		/// A whole number is its own floor.
+		/// </summary>
+		public static int Floor(this int value)
+		{
+			return value;
+		}
+
 		/// <summary>
 		/// The number in invariant digits; with separatePeriods its digits are grouped by three
 		/// ("1,234,567").

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Brivizo.OpenGL.WebGL;
 
 using Brivizo.OpenGL;
@@ -43,6 +44,10 @@ namespace Brivizo
 		// shader requirements
 
 		BatchSortMode sortMode;
+		/// <summary>
+		/// The quads held back in FrontToBack mode, with their depth.
+		/// </summary>
+		readonly List<KeyValuePair<float, Action>> depthSorted = new List<KeyValuePair<float, Action>>();
 		TextureFilter filter;
 		TextureWrap wrap;
 
@@ -209,6 +214,13 @@ namespace Brivizo
 
 		public virtual void End()
 		{
+			if (sortMode == BatchSortMode.FrontToBack)
+			{
+				sortMode = BatchSortMode.None;
+				foreach (var quad in depthSorted.OrderByDescending(q => q.Key).ToList())
+					quad.Value();
+				depthSorted.Clear();
+			}
 			// Other sort modes skip this final Flush.
 			if (sortMode == BatchSortMode.None || sortMode == BatchSortMode.Texture)
 			{
@@ -449,6 +461,11 @@ namespace Brivizo
 		protected void DrawTextured(Texture texture, RectangleF src, RectangleF dest, HdrColors colors,
 			SpriteEffects effects, Vector2 origin, float angle, float z)
 		{
+			if (sortMode == BatchSortMode.FrontToBack)
+			{
+				depthSorted.Add(new KeyValuePair<float, Action>(z, () => DrawTextured(texture, src, dest, colors, effects, origin, angle, z)));
+				return;
+			}
 			if (IntersectionOptimization)
 			{
 				// note: dest.Size does not consider origin (+ maximum angle offset)
@@ -522,6 +539,11 @@ namespace Brivizo
 		/// <param name="z">Depth value of the rectangle (-Z will be in front)</param>
 		public void DrawRectangle(RectangleF dest, HdrColors colors, float angle, Vector2 origin, float z = 0)
 		{
+			if (sortMode == BatchSortMode.FrontToBack)
+			{
+				depthSorted.Add(new KeyValuePair<float, Action>(z, () => DrawRectangle(dest, colors, angle, origin, z)));
+				return;
+			}
 			if (IntersectionOptimization)
 			{
 				// note: dest.Size does not consider origin (+ maximum angle offset)

@@ -12,5 +12,13 @@ namespace Brivizo
 		{
 			return Calc.Wrap(value, max);
 		}
+
+		/// <summary>
+		/// As <see cref="Calc.Wrap(int, int, int)"/>: min..max-1.
+		/// </summary>
+		public static int Wrap(this int value, int min, int max)
+		{
+			return Calc.Wrap(value, min, max);
+		}
 	}
 }

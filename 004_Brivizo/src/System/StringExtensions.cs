@@ -7,6 +7,14 @@ namespace System
 	public static class StringExtensions
 	{
 		/// <summary>
+		/// As <see cref="Brivizo.Calc.ParseInt(string)"/>.
+		/// </summary>
+		public static int ParseInt(this string value)
+		{
+			return Brivizo.Calc.ParseInt(value);
+		}
+
+		/// <summary>
 		/// True for null or "", and with <paramref name="whitespace"/> also for text of white space only.
 		/// </summary>
 		public static bool IsNullOrEmpty(this string value, bool whitespace = false)

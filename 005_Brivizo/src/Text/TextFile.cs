@@ -12,5 +12,10 @@ namespace Brivizo.Text
 		}
 
 		public string Contents { get; private set; }
+
+		public static explicit operator string(TextFile file)
+		{
+			return file.Contents;
+		}
 	}
 }

@@ -22,7 +22,7 @@ namespace LoreFinder.Graphics
 
         public override void Deserialize(dynamic json)
         {
-            base.Deserialize(json);
+            base.Deserialize((object)json);
             
             object obj;
             // A missing or non-boolean "playThrough" value leaves PlayThrough unchanged; the cast

@@ -1,9 +1,15 @@
 using System;
 using System.Collections.Generic;
+using Brivizo;
+using Brivizo.Serialization;
 
 namespace TexturePacker
 {
-    public abstract class PackedAnimation<TImage, TRegion> : PackedAnimation
+    /// <summary>
+    /// An animation of a TexturePacker atlas: its name, its image and its frames, read from the
+    /// animation's JSON, as dynamic objects or as a JsonValue.
+    /// </summary>
+    public abstract class PackedAnimation<TImage, TRegion>
     {
         private List<Frame<TRegion>> frames;
         private TImage image;
@@ -18,7 +24,17 @@ namespace TexturePacker
             frames = new List<Frame<TRegion>>();
         }
 
-        public override void Deserialize(dynamic json)
+        public string Name { get; protected set; }
+
+        /// <summary>
+        /// Reads a JsonValue as its dynamic form.
+        /// </summary>
+        public virtual void Deserialize(JsonValue json)
+        {
+            Deserialize(json == null ? null : Json.ToDynamic(json));
+        }
+
+        public virtual void Deserialize(dynamic json)
         {
             if(json == null)
                 throw new ArgumentNullException("json", GetType().Name + " json was null");

@@ -18,5 +18,11 @@ namespace Brivizo.Localization {
             Description = description;
             AllowMarkup = allowMarkup;
         }
+
+        /// <summary>
+        /// Text without markup, with an optional note for translators.
+        /// </summary>
+        public LocalizableAttribute(string description = null) : this(false, description) {
+        }
     }
 }

@@ -1,0 +1,9 @@
+namespace Brivizo.Video
+{
+	public enum VideoState
+	{
+		Stopped,
+		Playing,
+		Complete,
+	}
+}

@@ -11,7 +11,7 @@ namespace LD32
 		public Brivizo.Texture Texture { get; set; }
 		public string Name { get; set; }
 		public bool KeepTiming { get; set; }
-		public Animation (Brivizo.Texture texture, bool loops)
+		public Animation (Brivizo.Texture texture, bool loops = true)
 		{
 			Loops = loops;
 			Texture = texture;
@@ -173,7 +173,7 @@ namespace LD32
 			return result;
 		}
 
-		public void AddAnimation (string name, Animation anim, bool isDefault=false)
+		public void AddAnimation (string name, Animation anim, bool isDefault=true)
 		{
 			// A duplicate name replaces the earlier animation.
 			animations [name] = anim;

@@ -1,6 +1,5 @@
 using System;
 using Brivizo;
-using Brivizo.Action;
 using Brivizo.Audio;
 using Brivizo.Graphics;
 using Brivizo.Input;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Brivizo;
-using Brivizo.Containers;
 using Brivizo.Easing;
 using Brivizo.Tweening;
 using LD32.Entities;
@@ -107,13 +106,13 @@ namespace LD32
 				{
 					if (entity is LD32.Entities.Player)
 					{
-						var player = (LD32.Entities.Entity)entity;
-						player.Speed = 0.5f;
-						player.IsPlayer = false;
-						player.KeepMoving = false;
+						var bea = (LD32.Entities.Entity)entity;
+						bea.Speed = 0.5f;
+						bea.IsPlayer = false;
+						bea.KeepMoving = false;
 						// The player is taken out of input control and walked to a fixed tile
 						// after a short pause.
-						Tween.Pause(3.5).OnFinish(() => player.MoveTo(17, 14)).Start();
+						Tween.Pause(3.5).OnFinish(() => bea.MoveTo(17, 14)).Start();
 					}
 				}
 				this.Game.Music.StopAllInstances();

@@ -4,8 +4,6 @@ using System.Linq;
 using System.Collections.Generic;
 
 using Brivizo;
-using Brivizo.Font;
-using Brivizo.Ini;
 using Brivizo.Localization;
 
 namespace LD32
@@ -223,8 +221,8 @@ namespace LD32
 			}
 			set
 			{
-				// The upper bound is maps.Count itself, one past the last valid index.
-				this.selected = downloadAndShareEnabled ? Calc.Clamp(value, -1, maps.Count) : Calc.Clamp(value, 0, maps.Count);
+				// The upper bound is the last valid index.
+				this.selected = downloadAndShareEnabled ? Calc.Clamp(value, -1, maps.Count - 1) : Calc.Clamp(value, 0, maps.Count - 1);
 			}
 		}
 		#endregion

@@ -9,6 +9,7 @@ using Brivizo.Audio;
 using Brivizo.Serialization;
 using Brivizo.Tweening;
 using LD32.Json;
+using File = System.IO.File;
 
 namespace LD32
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Brivizo.Font;
 using Brivizo.Localization;
 using Brivizo;
 

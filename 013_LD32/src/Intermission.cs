@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Brivizo;
 using Brivizo.Easing;
-using Brivizo.Json;
 using Brivizo.Tweening;
 using LD32.Entities;
 

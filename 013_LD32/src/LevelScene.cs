@@ -4,12 +4,12 @@ using System.Linq;
 using System.Threading.Tasks;
 using Brivizo;
 using Brivizo.Input;
-using Brivizo.Sound;
 using Brivizo.Serialization;
 using Brivizo.Tweening;
 using Brivizo.Localization;
 using LD32.Json;
 using LD32.Entities;
+using Key = LD32.Entities.Key;
 
 namespace LD32
 { 
@@ -464,7 +464,7 @@ namespace LD32
 
 
 
-        public static Entity EntityFromJson(LevelScene map, ObjectJson obj, Random random)
+        public static Entity EntityFromJson(LevelScene map, ObjectJson obj, Random random = null)
         {
             Entity ent = null;
             switch (obj.EntityType)
@@ -702,7 +702,7 @@ namespace LD32
         /// Called with voluntary set to true, a non-player entity will not step onto a push tile
         /// that would move it, though it can still be pushed onto one.
         /// </summary>
-        public bool CanMoveTo(Entity src, int x, int y, bool voluntary)
+        public bool CanMoveTo(Entity src, int x, int y, bool voluntary = false)
         {
             return CanMoveTo(src, x, y, voluntary, true);
         }

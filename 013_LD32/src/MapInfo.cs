@@ -1,6 +1,5 @@
 using System.Runtime.Remoting;
 using Brivizo;
-using Brivizo.Tiled;
 using LD32.Json;
 
 namespace LD32

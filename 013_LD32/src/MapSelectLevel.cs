@@ -14,7 +14,7 @@ namespace LD32
         public Vector2 Offset { get; set; }
         public MapJson Json { get; set; }
 
-        public MapSelectLevel(MapJson json, Level level, bool unlocked, string stage)
+        public MapSelectLevel(MapJson json, Level level, bool unlocked, string stage = null)
         {
             Level = level;
             Unlocked = unlocked;

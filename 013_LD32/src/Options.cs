@@ -1,16 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Linq;
 using Brivizo;
-using Brivizo.Cameras;
-using Brivizo.Content;
-using Brivizo.Font;
 using Brivizo.Graphics;
 using Brivizo.Input;
 using Brivizo.Localization;
-using Brivizo.Progression;
-using Brivizo.SaveManagers;
 
 namespace LD32
 {

@@ -7,5 +7,8 @@ namespace LD32
 	{
 		Down,
 		Hold,
+
+		Press = Down,
+		Repeated = Hold,
 	}
 }

@@ -74,7 +74,7 @@ namespace LD32
                             result.Add(new SceneInfo(SceneType.Intermission, k, new Dictionary<string, object> { { "IsIntro", true } }));
                             break;
                         case "end":
-                            result.Add(new SceneInfo(SceneType.Intermission, k));
+                            result.Add(new SceneInfo(SceneType.Intermission, k, new Dictionary<string, object> { { "IsEnd", true } }));
                             break;
                         case "leadin":
                             result.Add(new SceneInfo(SceneType.Intermission, k, new Dictionary<string, object> { { "LeadIn", true } }));

@@ -5,6 +5,7 @@ using System.IO;
 using Brivizo;
 using Brivizo.Audio;
 using System.Linq;
+using File = Brivizo.File;
 
 namespace LD32
 {

@@ -26,9 +26,8 @@ namespace LD32.Editing
 		
 		public static bool Loaded
 		{
-			// True as soon as either file is ready, so the other one may still be null when the
-			// game starts.
-			get { return Walls != null || Default != null; }
+			// True once both files are ready.
+			get { return Walls != null && Default != null; }
 		}
 	}
 }

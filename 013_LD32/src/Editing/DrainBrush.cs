@@ -1,4 +1,3 @@
-using Ex = Brivizo.Exception;
 using Brivizo;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Brivizo;
-using Brivizo.Action;
 using LD32.Entities;
 
 namespace LD32.Editing

@@ -1,6 +1,5 @@
 using Brivizo;
 using Brivizo.IO;
-using Brivizo.Json;
 using Brivizo.Localization;
 using Brivizo.Text;
 using LD32.Entities;

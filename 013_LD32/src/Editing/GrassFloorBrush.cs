@@ -1,4 +1,3 @@
-using Ex = Brivizo.Exception;
 using System.Collections.Generic;
 using Brivizo;
 using LD32.Json;

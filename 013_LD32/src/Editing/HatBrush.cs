@@ -1,4 +1,3 @@
-using Ex = Brivizo.Exception;
 using LD32.Entities;
 
 namespace LD32.Editing

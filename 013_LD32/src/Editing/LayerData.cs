@@ -1,4 +1,3 @@
-using Ex = Brivizo.Exception;
 using System.Collections.Generic;
 
 namespace LD32.Editing

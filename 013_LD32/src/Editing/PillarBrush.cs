@@ -1,4 +1,3 @@
-using Ex = Brivizo.Exception;
 using Brivizo;
 
 namespace LD32.Editing

@@ -1,4 +1,3 @@
-using Ex = Brivizo.Exception;
 using Brivizo;
 using LD32.Json;
 

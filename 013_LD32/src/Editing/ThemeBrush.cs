@@ -1,4 +1,3 @@
-using Ex = Brivizo.Exception;
 using System;
 
 namespace LD32.Editing

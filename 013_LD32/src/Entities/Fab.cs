@@ -67,7 +67,7 @@ namespace LD32.Entities {
 				}),
 
 				Tween.Target(this).ToScaleY(1).DurationCurrent(2.0).EaseCurrent(new BackEase(1.5, EaseMode.Out)).
-				ToScaleX(1).DurationCurrent(2.5).EaseCurrent(new ElasticEase(3.0, 2.0, EaseMode.Out))
+				ToScaleX(1).DurationCurrent(2.5).EaseCurrent(new ElasticEase(3, 2.0, EaseMode.Out))
 			).OnFinish(delegate(TweenSequence t) {
 				Explode();
 			}).Start();

@@ -231,9 +231,9 @@ namespace LD32.Json
 						// clamped to the nearest.
 						return (EntityType)((int)EntityType.DoorF1 + Calc.Clamp(Type[0] - '1', 0, 4));
 					case "hat":
-						// Letter picks the variant counted from Hat, so 'A' is Hat itself; no
+						// Letter picks the variant counted from HatA, so 'A' is HatA itself; no
 						// clamp, so an empty type throws.
-						return (EntityType)((int)EntityType.Hat + (Type.ToUpperInvariant()[0] - 'A'));
+						return (EntityType)((int)EntityType.HatA + (Type.ToUpperInvariant()[0] - 'A'));
 					case "guest":
 						return (EntityType)((int)EntityType.GuestA + (Type.ToUpperInvariant()[0] - 'A'));
 					case "fab": {

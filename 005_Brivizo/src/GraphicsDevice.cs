@@ -109,7 +109,7 @@ namespace Brivizo
 		}
 
 		/// <summary>
-		/// Clears the whole target to transparent black.
+		/// Clears the viewport to transparent black; the rest of the target keeps its pixels.
 		/// </summary>
 		public void Clear()
 		{
@@ -128,8 +128,12 @@ namespace Brivizo
 
 		public void Clear(Color color, ClearOptions options)
 		{
+			int targetHeight = renderTarget != null ? renderTarget.Height : BackbufferHeight;
+			GL.Enable(GL.SCISSOR_TEST);
+			GL.Scissor(viewport.X, targetHeight - viewport.Y - viewport.Height, viewport.Width, viewport.Height);
 			GL.ClearColor(color.R / 255f, color.G / 255f, color.B / 255f, color.A / 255f);
 			GL.Clear((int)options);
+			GL.Disable(GL.SCISSOR_TEST);
 		}
 
 		/// <summary>

@@ -16,6 +16,7 @@ namespace Brivizo
         /// Align to center.
         /// </summary>
         Center,
+        Middle = Center,
 
         /// <summary>
         /// Align to bottom.

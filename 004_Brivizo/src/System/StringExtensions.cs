@@ -15,6 +15,21 @@ namespace System
 		}
 
 		/// <summary>
+		/// A hash of the text that is the same in every run and on every platform (32-bit FNV-1a
+		/// over its UTF-16 units), unlike GetHashCode.
+		/// </summary>
+		public static int GetUniqueHash(this string value)
+		{
+			unchecked
+			{
+				uint hash = 2166136261;
+				foreach (var c in value)
+					hash = (hash ^ c) * 16777619;
+				return (int)hash;
+			}
+		}
+
+		/// <summary>
 		/// Escapes a string for a literal between double quotes in the given language.
 		/// </summary>
 		public static string Escape(this string value, StringEscapeStyle style = StringEscapeStyle.DotNet)

@@ -61,6 +61,34 @@ namespace Brivizo
 			}
 		}
 
+		public void SetValue(Vector3 value)
+		{
+			if (parameters != null)
+			{
+				foreach (var parameter in parameters)
+					parameter.SetValue(value);
+			}
+			else if (uniform != null)
+			{
+				GL.UseProgram(program.Program);
+				GL.Uniform3f(uniform, (float)value.X, (float)value.Y, (float)value.Z);
+			}
+		}
+
+		public void SetValue(Vector4 value)
+		{
+			if (parameters != null)
+			{
+				foreach (var parameter in parameters)
+					parameter.SetValue(value);
+			}
+			else if (uniform != null)
+			{
+				GL.UseProgram(program.Program);
+				GL.Uniform4f(uniform, (float)value.X, (float)value.Y, (float)value.Z, (float)value.W);
+			}
+		}
+
 		/// <summary>
 		/// Sets a matrix for row vectors (as Matrix4 holds it) for the shader's column vectors.
 		/// </summary>

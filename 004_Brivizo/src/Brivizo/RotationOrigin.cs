@@ -32,6 +32,11 @@ namespace Brivizo
         /// <summary>
         /// The default origin for the object.
         /// </summary>
-        Default = 0
+        Default = 0,
+
+        /// <summary>
+        /// Angles measured from the positive X axis, as from the left side.
+        /// </summary>
+        PositiveX = Left
     }
 }

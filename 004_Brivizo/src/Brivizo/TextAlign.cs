@@ -90,5 +90,6 @@ namespace Brivizo
 		public static TextAlign BottomLeft => new TextAlign(HAlign.Left, VAlign.Bottom);
 		public static TextAlign BottomRight => new TextAlign(HAlign.Right, VAlign.Bottom);
 		public static TextAlign Center => new TextAlign(HAlign.Center, VAlign.Center);
+		public static TextAlign center => Center;
 	}
 }

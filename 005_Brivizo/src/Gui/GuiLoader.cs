@@ -39,17 +39,16 @@ namespace Brivizo.Gui
 		public T Observer { get; private set; }
 
 		/// <summary>
-		/// Compiles the folder and takes the GUI from the assembly: the public static Main of a class
-		/// marked [GuiEntryPoint], called with the context, or else the only public class that is a
-		/// T, made with the context. The new GUI replaces the one before, which is disposed; on any
-		/// error (a GuiCompilationException for code that does not compile) the one before stays.
-		/// The assembly becomes the one flows and widgets are looked up in.
+		/// Compiles the folder and takes the GUI from the assembly (see CreateGui). The new GUI
+		/// replaces the one before, which is disposed; on any error (a GuiCompilationException for
+		/// code that does not compile) the one before stays. The assembly becomes the one flows and
+		/// widgets are looked up in.
 		/// </summary>
 		public void LoadGui()
 		{
 			sources = ReadSources();
 			var assembly = GuiCompiler.FromFiles(context.GetType().FullName.Replace('+', '.'), guiNamespace, Assemblies, new List<string>(Namespaces), sources.Keys.ToList());
-			var gui = CreateGui(assembly);
+			var gui = CreateGui(assembly, context);
 			FlowState.Assembly = assembly;
 
 			var old = Observer as IDisposable;
@@ -87,7 +86,11 @@ namespace Brivizo.Gui
 			return GuiCompiler.SourcesIn(folder).ToDictionary(file => file, file => System.IO.File.GetLastWriteTimeUtc(file));
 		}
 
-		private T CreateGui(Assembly assembly)
+		/// <summary>
+		/// The GUI of an assembly: the public static Main of a class marked [GuiEntryPoint], called
+		/// with the context, or else the only public class that is a T, made with the context.
+		/// </summary>
+		public static T CreateGui(Assembly assembly, IGuiContext context)
 		{
 			var types = assembly.GetExportedTypes();
 			foreach (var type in types.Where(t => t.IsDefined(typeof(GuiEntryPointAttribute), false)))
@@ -107,7 +110,7 @@ namespace Brivizo.Gui
 			var guis = types.Where(t => t.IsClass && !t.IsAbstract && typeof(T).IsAssignableFrom(t)).ToList();
 			if (guis.Count != 1)
 			{
-				throw new TypeReflectionException((guis.Count == 0 ? "No " : "Multiple ") + typeof(T).Name + " classes and no [GuiEntryPoint] Main in the GUI of " + folder);
+				throw new TypeReflectionException((guis.Count == 0 ? "No " : "Multiple ") + typeof(T).Name + " classes and no [GuiEntryPoint] Main in " + assembly.GetName().Name);
 			}
 			return (T)Activator.CreateInstance(guis[0], context);
 		}

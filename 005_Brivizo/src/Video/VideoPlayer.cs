@@ -1,23 +1,28 @@
 using System;
-using System.Diagnostics;
+using Theora;
 
 namespace Brivizo.Video
 {
 	/// <summary>
-	/// Plays a video file, named without its extension. There is no video decoder yet, so a video
-	/// has no frames and no length: it is complete as soon as it has started, and draws only its
-	/// background.
+	/// Plays an Ogg Theora video, named without its extension .ogv; a relative name is found under
+	/// the application's folder. Each frame is drawn as the decoder gives it at the time played.
 	/// </summary>
 	public class VideoPlayer : IDisposable
 	{
 		readonly VideoContext context;
-		readonly Stopwatch clock = new Stopwatch();
+		readonly TheoraVideo video;
+		bool played;
 		SpriteBatch batch;
+		Canvas canvas;
+		Texture texture;
+		CanvasPixelData pixels;
+		int frame = -1;
 
 		public VideoPlayer(VideoContext context, string path)
 		{
 			this.context = context;
 			Path = path;
+			video = new TheoraVideo(File.TransformPath(path + ".ogv", FileLocation.AppContent));
 		}
 
 		public string Path { get; private set; }
@@ -25,7 +30,7 @@ namespace Brivizo.Video
 		/// <summary>
 		/// The length of the video.
 		/// </summary>
-		public TimeSpan Duration { get { return TimeSpan.Zero; } }
+		public TimeSpan Duration { get { return video.Duration; } }
 
 		/// <summary>
 		/// The volume of the video's sound, times the context's master volume.
@@ -36,15 +41,16 @@ namespace Brivizo.Video
 		{
 			get
 			{
-				if (!clock.IsRunning)
+				if (!played)
 					return VideoState.Stopped;
-				return clock.Elapsed < Duration ? VideoState.Playing : VideoState.Complete;
+				return video.IsPlaying ? VideoState.Playing : VideoState.Complete;
 			}
 		}
 
 		public void Play()
 		{
-			clock.Restart();
+			played = true;
+			video.Play();
 		}
 
 		/// <summary>
@@ -54,17 +60,37 @@ namespace Brivizo.Video
 		public void DrawCentered(RectangleF dest, HdrColor tint, Color background)
 		{
 			if (batch == null)
+			{
 				batch = new SpriteBatch(GraphicsDevice.Current);
+				canvas = new Canvas(video.Width, video.Height);
+				texture = new Texture(canvas, false, false, false);
+				pixels = new CanvasPixelData(video.Width, video.Height);
+			}
+			int current = video.ReadFrame((byte[])pixels);
+			if (current != frame)
+			{
+				frame = current;
+				canvas.SetPixelData(pixels);
+				texture.UpdateRegion(null);
+			}
+			var scale = Math.Min(dest.Width / video.Width, dest.Height / video.Height);
+			var width = video.Width * scale;
+			var height = video.Height * scale;
 			batch.Begin();
 			batch.DrawRectangle(dest, background);
+			batch.Draw(texture, new RectangleF(dest.X + (dest.Width - width) / 2, dest.Y + (dest.Height - height) / 2, width, height), tint);
 			batch.End();
 		}
 
 		public void Dispose()
 		{
-			clock.Stop();
+			video.Stop();
 			if (batch != null)
+			{
 				batch.Dispose();
+				texture.Dispose();
+				canvas.Dispose();
+			}
 			batch = null;
 		}
 	}

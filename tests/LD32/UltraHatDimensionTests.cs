@@ -1,12 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Brivizo.Video;
 using LD32;
 using LD32.Entities;
 using SDL2;
 using Xunit;
+using K = SDL2.SDL.SDL_Keycode;
 
 namespace Brivizo.Tests.UltraHatDimension
 {
@@ -15,7 +18,7 @@ namespace Brivizo.Tests.UltraHatDimension
 	/// SDL events.
 	/// </summary>
 	[Collection("Window")]
-	public class UltraHatDimensionTests
+	public class UltraHatDimensionTests : IDisposable
 	{
 		const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
 
@@ -90,16 +93,34 @@ namespace Brivizo.Tests.UltraHatDimension
 
 		static readonly string TestFolder = Path.GetDirectoryName(typeof(UltraHatDimensionTests).Assembly.Location) + Path.DirectorySeparatorChar;
 
+		readonly List<string> folders = new List<string>();
+
+		public void Dispose()
+		{
+			foreach (var folder in folders)
+				Directory.Delete(folder, true);
+		}
+
 		/// <summary>
 		/// Runs the game with a fresh storage folder (and persistent.json when given) until its
 		/// steps are done.
 		/// </summary>
-		static UhdRun Run(string persistent, params Func<UhdRun, bool>[] steps)
+		UhdRun Run(string persistent, params Func<UhdRun, bool>[] steps)
 		{
 			var folder = Path.Combine(Path.GetTempPath(), "uhd-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
+			folders.Add(folder);
 			Directory.CreateDirectory(folder + "Content" + Path.DirectorySeparatorChar + "Temp");
 			if (persistent != null)
 				System.IO.File.WriteAllText(folder + "persistent.json", persistent);
+			return RunAgain(steps);
+		}
+
+		/// <summary>
+		/// Runs the game again with the storage folder of the last run.
+		/// </summary>
+		UhdRun RunAgain(params Func<UhdRun, bool>[] steps)
+		{
+			var folder = folders.Last();
 			LD32.Program.OutputPath = folder;
 			LD32.Program.TempPath = folder + "Content" + Path.DirectorySeparatorChar + "Temp";
 			// The game reads Content/ beside the application, here the tests' folder, where the build
@@ -108,6 +129,7 @@ namespace Brivizo.Tests.UltraHatDimension
 			var appBase = setup.ApplicationBase;
 			setup.ApplicationBase = TestFolder;
 			var run = new UhdRun(steps);
+			var directory = Environment.CurrentDirectory;
 			try
 			{
 				using (run)
@@ -116,8 +138,12 @@ namespace Brivizo.Tests.UltraHatDimension
 			finally
 			{
 				setup.ApplicationBase = appBase;
+				Environment.CurrentDirectory = directory;
+				if (LD32.Program.MapArgument != null && LD32.Program.MapArgument.StartsWith(Path.GetTempPath()))
+					System.IO.File.Delete(LD32.Program.MapArgument);
 				LD32.Program.SkipArgument = null;
 				LD32.Program.MapArgument = null;
+				LD32.Program.UnlockAll = false;
 			}
 			if (run.Failure != null)
 				throw new Exception(run.Failure.Message, run.Failure);
@@ -158,6 +184,14 @@ namespace Brivizo.Tests.UltraHatDimension
 				}
 				return false;
 			};
+		}
+
+		/// <summary>
+		/// Presses the keys one after the other, in one frame.
+		/// </summary>
+		static Func<UhdRun, bool> Keys(params K[] keys)
+		{
+			return r => keys.All(r.Press);
 		}
 
 		static Func<UhdRun, bool> Check(Action<UhdRun> check)
@@ -364,6 +398,236 @@ namespace Brivizo.Tests.UltraHatDimension
 			Assert.Equal(2, scenes[3].Extra["UnlockFloor"]);
 			Assert.False(scenes[1].Extra.ContainsKey("UnlockFloor"));
 			Assert.True((bool)scenes[5].Extra["IsEnd"]);
+		}
+
+		[Fact]
+		public void KnockingFabOutSendsHimOffThroughTheDoorAndHisLastHatEndsHimAndTheLevel()
+		{
+			var right = Key(K.SDLK_RIGHT);
+			Fab fab = null;
+			Func<UhdRun, bool> findFab = r => (fab = r.Scene<LevelScene>().Entities.OfType<Fab>().Single()) != null;
+			LD32.Program.SkipArgument = "3-1";
+			Run(null, ThroughTextsTo("3-1"), findFab,
+				// Bea takes the hat D and pushes guest D to Fab, whose hat A it beats.
+				right, right, right,
+				r => !r.Scene<LevelScene>().Entities.Contains(fab),
+				Check(r => Assert.True(r.Scene<LevelScene>().Entities.OfType<Door>().Single().IsOpen)),
+				Key(K.SDLK_DOWN), Key(K.SDLK_DOWN), right, right, right, right, right, right, right,
+				r => r.Scene<LevelScene>().Finished,
+				r => r.Scene<Hud>().PressAnyKey && r.Press(K.SDLK_SPACE),
+				ThroughTextsTo("3-2"), findFab,
+				// Guest C beats Fab's last hat, D.
+				right, right, right,
+				Check(r => Assert.Equal(600, r.Scene<LevelScene>().Level.Map.Layers[0][1, 1])),
+				r => r.Scene<LevelScene>().Finished,
+				Check(r =>
+				{
+					// The camera went to Fab and back, the colours were wiped and the tiles switched.
+					Assert.Null(r.Scene<LevelScene>().CameraTarget);
+					Assert.Equal(0, r.Scene<LevelScene>().Level.Map.Layers[0][1, 1]);
+					Assert.Equal(-1, fab.Hat);
+					Assert.Equal(LevelScene.FinalBossCongrats, r.Scene<Hud>().Congrats);
+				}));
+		}
+
+		[Fact]
+		public void TheEndCreditsReplayLevelsUntilEscapeThenTheCommendationAndTheTitleShowsTheCredits()
+		{
+			Func<UhdRun, List<string>> story = r => (List<string>)typeof(Intermission).GetField("story", Private).GetValue(r.Scene<Intermission>());
+			Run(null, r => r.Scene<Title>() != null && Enumerable.Range(0, 7).All(i => r.Press(K.SDLK_DOWN)) && r.Press(K.SDLK_RETURN),
+				r => r.Scene<Intermission>() != null,
+				Check(r => Assert.Equal(Story.Text["Credits"], story(r))),
+				Keys(K.SDLK_SPACE, K.SDLK_SPACE), r => r.Scene<Title>() != null);
+
+			LD32.Program.SkipArgument = "endgamecredits";
+			Run(null, r => r.Scene<LevelScene>() != null,
+				Check(r =>
+				{
+					Assert.Equal("c2", r.Scene<LevelScene>().LevelName);
+					Assert.True(r.Scene<LevelScene>().DisableInput);
+					Assert.Equal("#Placeholder story", ((List<string>)typeof(CreditSequence).GetField("lines", Private).GetValue(r.Scene<CreditSequence>()))[0]);
+				}),
+				Wait(1), Keys(K.SDLK_ESCAPE),
+				r => r.Scene<CommendationScene>() != null,
+				// Bea walks to the door by herself, and her move ends the scene.
+				r => r.Scene<CommendationScene>().Finished);
+		}
+
+		[Fact]
+		public void TheIntroVideoPlaysForItsLengthOrUntilAKeyAndTheStoryBegins()
+		{
+			VideoPlayer player = null;
+			var started = TimeSpan.Zero;
+			Func<UhdRun, bool> toVideo = r => r.Scene<Title>() != null && r.Press(K.SDLK_RETURN);
+			Func<UhdRun, bool> playing = r =>
+			{
+				var video = r.Scene<VideoScene>();
+				player = video == null ? null : (VideoPlayer)typeof(VideoScene).GetField("player", Private).GetValue(video);
+				started = r.Time;
+				return player != null && player.State == VideoState.Playing;
+			};
+			Func<UhdRun, bool> intro = r => r.Scene<Intermission>() != null;
+			Run(null, toVideo, r => r.Scene<MapSelect>() != null && r.Press(K.SDLK_RETURN), playing, intro,
+				Check(r =>
+				{
+					Assert.Equal(TimeSpan.FromSeconds(3), player.Duration);
+					Assert.Equal(VideoState.Complete, player.State);
+					Assert.InRange((r.Time - started).TotalSeconds, 2.9, 4);
+					Assert.Equal(Story.Text["intro"], typeof(Intermission).GetField("story", Private).GetValue(r.Scene<Intermission>()));
+				}));
+
+			Run(null, toVideo, r => r.Scene<MapSelect>() != null && r.Press(K.SDLK_RETURN), playing, Keys(K.SDLK_x), intro,
+				Check(r => Assert.InRange((r.Time - started).TotalSeconds, 0, 1)));
+		}
+
+		[Fact]
+		public void OptionsSetVolumesScaleAndResolutionClearTheSaveDataAndAreSaved()
+		{
+			var folder = "";
+			Run("{\"language\":\"English\",\"floor2Unlock\":true,\"floor3Unlock\":false,\"floor4Unlock\":false,\"floor5Unlock\":false,\"unlockedMaps\":[\"1-2\"]}",
+				r => r.Scene<Title>() != null && Enumerable.Range(0, 6).All(i => r.Press(K.SDLK_DOWN)) && r.Press(K.SDLK_RETURN),
+				r => r.Scene<Options>() != null,
+				Check(r => System.IO.File.WriteAllText((folder = LD32.Program.OutputPath) + "Content/Temp/left.tmp", "")),
+				// Music up, sound down, scale 1, the next resolution, then clear data (moving to OK), Apply.
+				Keys(K.SDLK_RIGHT, K.SDLK_DOWN, K.SDLK_LEFT, K.SDLK_DOWN, K.SDLK_RIGHT, K.SDLK_DOWN, K.SDLK_RIGHT),
+				Keys(K.SDLK_DOWN, K.SDLK_DOWN, K.SDLK_DOWN, K.SDLK_RETURN, K.SDLK_LEFT, K.SDLK_RETURN, K.SDLK_DOWN, K.SDLK_RETURN),
+				r => r.Width == 1280,
+				Keys(K.SDLK_DOWN, K.SDLK_RETURN), r => r.Scene<Title>() != null);
+
+			Assert.Equal("{\"musicVolume\":6,\"soundVolume\":6,\"inGameScale\":1,\"screenState\":0,\"resolution\":\"1280x720\"}", System.IO.File.ReadAllText(folder + "system.json"));
+			Assert.Contains("\"floor2Unlock\":false", System.IO.File.ReadAllText(folder + "persistent.json"));
+			Assert.Contains("\"unlockedMaps\":[]", System.IO.File.ReadAllText(folder + "persistent.json"));
+			// Temporary files go at the exit.
+			Assert.Empty(Directory.GetFiles(folder + "Content/Temp"));
+		}
+
+		[Fact]
+		public void OptionsWrittenAreReadBackAtTheNextStart()
+		{
+			Run(null, r => r.Scene<Title>() != null, Check(r =>
+			{
+				r.Game.SetMusicVolume(3);
+				r.Game.SetSFXVolume(4);
+				r.Game.SetScale(2);
+				r.Game.SetResolution("800x480", ScreenState.Windowed);
+				LD32.Localization.ApplyLanguage("日本語");
+			}), r => r.Width == 800);
+			RunAgain(r => r.Scene<Title>() != null && r.Width == 800, Check(r =>
+			{
+				Assert.Equal(new[] { 0.15, 0.4 }, new[] { r.Music.Volume, r.SFX.Volume });
+				Assert.Equal(new[] { 2, 480 }, new[] { r.Game.GetScale(), r.Height });
+				Assert.Equal("日本語", LD32.Localization.CurrentLanguage.Name);
+				LD32.Localization.ApplyLanguage("English");
+			}));
+		}
+
+		[Fact]
+		public void TheLanguageOfTheOptionsChangesTextsStoryMapNamesAndFont()
+		{
+			Run(null, r => r.Scene<Title>() != null && Enumerable.Range(0, 6).All(i => r.Press(K.SDLK_DOWN)) && r.Press(K.SDLK_RETURN),
+				r => r.Scene<Options>() != null, Keys(K.SDLK_DOWN, K.SDLK_DOWN, K.SDLK_DOWN, K.SDLK_DOWN, K.SDLK_DOWN, K.SDLK_RIGHT),
+				Check(r =>
+				{
+					Assert.Equal(new[] { "戻る", "1階：ホール。", "はじめの一歩" }, new[] { Options.BackText, Story.Text["1-1"][0], LD32.Localization.LocalizeMapName("1-1", null) });
+					Assert.Same(r.Content.LoadFont("JKG-M_3.ttf"), r.Font);
+				}),
+				Keys(K.SDLK_DOWN, K.SDLK_DOWN, K.SDLK_DOWN, K.SDLK_RETURN), r => r.Scene<Title>() != null,
+				Check(r =>
+				{
+					Assert.Contains("\"language\":\"日本語\"", System.IO.File.ReadAllText(LD32.Program.OutputPath + "persistent.json"));
+					// A name no language has changes nothing; English brings its texts back.
+					LD32.Localization.ApplyLanguage("Klingon");
+					Assert.Equal("戻る", Options.BackText);
+					LD32.Localization.ApplyLanguage("English");
+					Assert.Equal(new[] { "Back", "Floor 1: the hall.", "First Steps" }, new[] { Options.BackText, Story.Text["1-1"][0], LD32.Localization.LocalizeMapName("1-1", null) });
+					Assert.Same(r.Content.LoadFont("GOHAN___.TTF"), r.Font);
+				}));
+		}
+
+		[Fact]
+		public void ACustomPackIsFoundPlayedWithItsOwnContentAndItsLevelsOpenOneByOne()
+		{
+			Func<UhdRun, List<MapInfo>> maps = r => (List<MapInfo>)typeof(CustomMapSelect).GetField("maps", Private).GetValue(r.Scene<CustomMapSelect>());
+			Func<UhdRun, bool> customMaps = r => r.Scene<Title>() != null && Enumerable.Range(0, 5).All(i => r.Press(K.SDLK_DOWN)) && r.Press(K.SDLK_RETURN);
+			Run(null,
+				// No Maps folder in the storage folder: no maps found.
+				r => (Environment.CurrentDirectory = LD32.Program.OutputPath) != null, customMaps,
+				r => r.Scene<CustomMapSelect>() != null, Check(r => Assert.Empty(maps(r))), Keys(K.SDLK_ESCAPE),
+				r => (Environment.CurrentDirectory = TestFolder) != null, customMaps,
+				r => r.Scene<CustomMapSelect>() != null,
+				Check(r => Assert.Equal("Placeholder Pack (placeholder.zip), by the build: 2 levels", maps(r).Single().ToString())),
+				Keys(K.SDLK_RETURN), r => r.Scene<MapSelect>() != null,
+				Check(r =>
+				{
+					var select = r.Scene<MapSelect>();
+					Assert.Equal(new[] { true, false }, select.Levels.Select(l => l.Unlocked));
+					Assert.Equal(Direction.DirRight, Maps.CurrentTileDefs.GetTileDef(2).PushDirection);
+					// The pack's tile.png stands in for the game's; the textures it lacks are the game's.
+					Assert.NotSame(r.Content.LoadTexture("tile.png"), select.Content.LoadTexture("tile.png"));
+					Assert.Same(r.Content.LoadTexture("player.png"), select.Content.LoadTexture("player.png"));
+				}),
+				Keys(K.SDLK_RETURN),
+				// The pack's stream carries Bea with the key to the door.
+				Key(K.SDLK_RIGHT), r => r.Scene<LevelScene>().Finished,
+				Check(r => Assert.Contains("\"unlockedMaps\":[\"placeholder.zip|2.json\"]", System.IO.File.ReadAllText(LD32.Program.OutputPath + "persistent.json"))),
+				r => r.Scene<Hud>().PressAnyKey && r.Press(K.SDLK_SPACE),
+				r => r.Scene<LevelScene>() != null && r.Scene<LevelScene>().Level.Name == "Second Room");
+		}
+
+		[Fact]
+		public void TheCommandLineChoosesAMapOrASceneOpensTheFloorsAndACrashIsLogged()
+		{
+			var config = Path.Combine(Path.GetTempPath(), "uhd-" + Guid.NewGuid().ToString("N"));
+			folders.Add(config);
+			var storage = Path.Combine(config, "Ultra Hat Dimension") + Path.DirectorySeparatorChar;
+			Func<string, Process> start = args =>
+			{
+				var info = new ProcessStartInfo("mono", "LD32.exe " + args) { WorkingDirectory = TestFolder, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+				info.EnvironmentVariables["XDG_CONFIG_HOME"] = config;
+				return Process.Start(info);
+			};
+
+			// tiledefs.json is no map: making its level fails.
+			using (var game = start("-map tiledefs"))
+			{
+				game.StandardOutput.ReadToEnd();
+				game.WaitForExit();
+				Assert.NotEqual(0, game.ExitCode);
+			}
+			Assert.Contains("Command line arguments: -map tiledefs", System.IO.File.ReadAllText(storage + "run.log"));
+			Assert.Contains("NullReferenceException", System.IO.File.ReadAllText(storage + "crash.log"));
+
+			System.IO.File.Delete(storage + "crash.log");
+			using (var game = start("-map tiledefs -debug"))
+			{
+				Assert.Contains("NullReferenceException", game.StandardError.ReadToEnd());
+				game.WaitForExit();
+			}
+			Assert.False(System.IO.File.Exists(storage + "crash.log"));
+
+			using (var game = start("-skip 2-2"))
+			{
+				var until = DateTime.Now.AddSeconds(30);
+				while (!System.IO.File.ReadAllText(storage + "run.log").Contains("Starting 2-2 intermission") && DateTime.Now < until)
+					System.Threading.Thread.Sleep(200);
+				game.Kill();
+				game.WaitForExit();
+			}
+			Assert.Contains("Starting 2-2 intermission", System.IO.File.ReadAllText(storage + "run.log"));
+
+			LD32.Program.UnlockAll = true;
+			Run(null, r => r.Scene<Title>() != null, Check(r => Assert.True(r.Scene<Title>().Floor5Unlocked)));
+		}
+
+		[Fact]
+		public void AnUnknownMapOnTheCommandLineLeavesTheGameAtTheTitle()
+		{
+			LD32.Program.MapArgument = "Content\\nosuchmap.json";
+			Run(null, r => r.Game != null, Check(r =>
+			{
+				Assert.Null(LD32.Program.MapArgument);
+				Assert.Null(r.Scene<LevelScene>());
+			}), r => r.Scene<Title>() != null);
 		}
 	}
 }

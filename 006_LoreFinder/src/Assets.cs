@@ -28,6 +28,22 @@ namespace LoreFinder
 			Assets.Audio = audio;
 			assets = new Dictionary<AssetType, object>();
 
+			//Load the animations now.
+			content.Load<AnimationAtlas>("player");
+			content.Load<AnimationAtlas>("cultist");
+			content.Load<AnimationAtlas>("turned");
+			content.Load<AnimationAtlas>("beholder");
+			content.Load<AnimationAtlas>("door");
+			content.Load<AnimationAtlas>("eyes");
+			content.Load<AnimationAtlas>("pistol");
+			content.Load<AnimationAtlas>("elixir");
+			content.Load<AnimationAtlas>("orb");
+			content.Load<AnimationAtlas>("bullets");
+			content.Load<AnimationAtlas>("projectiles");
+			content.Load<AnimationAtlas>("lore");
+			content.Load<AnimationAtlas>("flesh");
+			content.Load<AnimationAtlas>("liquid");
+
 			// Indexed [world, level]; unlisted slots such as [0, 0] and [3, 1] stay null.
 			Maps = new Map[4, 6];
 			Maps[0, 1] = content.Load<Map>("0-1.json");
@@ -47,22 +63,6 @@ namespace LoreFinder
 			Maps[3, 2] = content.Load<Map>("3-2.json");
 			Maps[3, 3] = content.Load<Map>("3-3.json");
 			Maps[3, 5] = content.Load<Map>("3-5.json");
-
-			//Load the animations now.
-			content.Load<AnimationAtlas>("player");
-			content.Load<AnimationAtlas>("cultist");
-			content.Load<AnimationAtlas>("turned");
-			content.Load<AnimationAtlas>("beholder");
-			content.Load<AnimationAtlas>("door");
-			content.Load<AnimationAtlas>("eyes");
-			content.Load<AnimationAtlas>("pistol");
-			content.Load<AnimationAtlas>("elixir");
-			content.Load<AnimationAtlas>("orb");
-			content.Load<AnimationAtlas>("bullets");
-			content.Load<AnimationAtlas>("projectiles");
-			content.Load<AnimationAtlas>("lore");
-			content.Load<AnimationAtlas>("flesh");
-			content.Load<AnimationAtlas>("liquid");
 
 			assets[AssetType.ShaderMagenta] = content.Load<Effect>("magenta.json");
 

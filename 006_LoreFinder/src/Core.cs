@@ -250,6 +250,55 @@ namespace LoreFinder
             }
         }
 
+        private static double screenShakeScalar = 1;
+        private static double screenShakeDistance = 1;
+        private static bool hitstop = true;
+
+        /// <summary>
+        /// How strongly the camera shakes, as the player sets it; 0 turns shaking off.
+        /// </summary>
+        public static double ScreenShakeScalar
+        {
+            get
+            {
+                return screenShakeScalar;
+            }
+            set
+            {
+                screenShakeScalar = value;
+            }
+        }
+
+        /// <summary>
+        /// The largest shake offset, in pixels.
+        /// </summary>
+        public static double ScreenShakeDistance
+        {
+            get
+            {
+                return screenShakeDistance;
+            }
+            set
+            {
+                screenShakeDistance = value;
+            }
+        }
+
+        /// <summary>
+        /// Whether hits stop time for a few frames.
+        /// </summary>
+        public static bool Hitstop
+        {
+            get
+            {
+                return hitstop;
+            }
+            set
+            {
+                hitstop = value;
+            }
+        }
+
         private static bool drawHitboxes = false;
         private static bool drawCollisionBoxes = false;
         private static bool godMode = false;

@@ -101,7 +101,7 @@ namespace LoreFinder
                     // Player-controlled entities are told to stop at the start of every frame.
                     // Held input has to re-issue Move each frame to keep them walking, and
                     // platform drop-through is likewise cleared.
-                    entity.Move(MapDirection.Up);//stop
+                    entity.Move(MapDirection.None);//stop
                     entity.IgnorePlatforms = false;
                 }
             }
@@ -565,7 +565,7 @@ namespace LoreFinder
                     entity.Cast(map, isKeyDown);
         }
 
-        public void SetCorruption(int index, Action onOpaque = null, Action onComplete = null, bool flash = true, bool checkPoint = false)
+        public void SetCorruption(int index, Action onOpaque = null, Action onComplete = null, bool flash = true, bool checkPoint = false, bool persistent = false)
         {
             Action newOnOpaque = () =>
             {

@@ -26,8 +26,8 @@ namespace LoreFinder
             {
                 player.Move(MapDirection.Right);
 
-                // Advances once X is below 22.5 while moving right.
-                if (player.Position.X < 22.5)
+                // Advances once X is past 22.5 while moving right.
+                if (player.Position.X > 22.5)
                 {
                     stage++;
                     player.Move(MapDirection.None);

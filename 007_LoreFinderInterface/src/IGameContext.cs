@@ -66,6 +66,31 @@ namespace LoreFinderInterface
 		GuiManaBarBg,
 		GuiManaBar,
 		SndAlgarottRoar,
+
+		// The names the game and its HUD use for the same assets.
+		ShaderMagenta = MagentaEffect,
+		Shader = MagentaEffect,
+		LUT0 = ColorLUT0,
+		LUT1 = ColorLUT1,
+		LUT2 = ColorLUT2,
+		LUT3 = ColorLUT3,
+		LUT4 = ColorLUT4,
+		LUT5 = ColorLUT5,
+		LUT6 = ColorLUTBadEnd,
+		PaletteNothing = ColorLUT0,
+		GUIBase = ManaFrame,
+		GUIBar = ManaBar,
+		GUIGem0 = HeartsFrame,
+		GUIGem1 = Hearts,
+		ManaContainer = ManaFrame,
+		Mana = ManaBar,
+		HeartNoLife = HeartsFrame,
+		Life = Hearts,
+		LoreFinder_Graphics_HeartFull = GuiHeartFull,
+		LoreFinder_Graphics_HeartEmpty = GuiHeartEmpty,
+		LoreFinder_Graphics_Book = GuiBook,
+		LoreFinder_Graphics_ManaBarBg = GuiManaBarBg,
+		LoreFinder_Graphics_ManaBar = GuiManaBar,
 	}
 
 	/// <summary>
@@ -80,6 +105,9 @@ namespace LoreFinderInterface
 		NavigateDown,
 		Accept,
 		Cancel,
+		Left = NavigateLeft,
+		Right = NavigateRight,
+		Down = NavigateDown,
 	}
 
 	public enum MapDirection
@@ -89,5 +117,9 @@ namespace LoreFinderInterface
 		Right,
 		Up,
 		Down,
+		West = Left,
+		East = Right,
+		North = Up,
+		South = Down,
 	}
 }

@@ -23,5 +23,17 @@ namespace LoreFinderInterface
 			GameElapsed = gameElapsed;
 			RealElapsed = realElapsed;
 		}
+
+		/// <summary>
+		/// Call once per frame with the totals since the start and the last frame's elapsed times.
+		/// </summary>
+		public static void Update(TimeSpan game, TimeSpan real, TimeSpan gameElapsed, TimeSpan realElapsed)
+		{
+			Game = game;
+			Real = real;
+
+			GameElapsed = gameElapsed;
+			RealElapsed = realElapsed;
+		}
 	}
 }

@@ -80,9 +80,8 @@ namespace LoreFinder.Entities
                 Persists = true;
                 Position = savedPos;
                 Animator = new Animator(Core.Content.Load<AnimationAtlas>("cultist"));
-                // Uses the saved movement speed as the animation speed, so the animator gets the
-                // value stored in savedSpeed.
-                Animator.Speed = savedSpeed;
+                Speed = savedSpeed;
+                Animator.Speed = 2.0 / 3.0;
             }
         }
 

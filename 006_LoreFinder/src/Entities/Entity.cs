@@ -294,7 +294,7 @@ namespace LoreFinder.Entities {
             }
         }
 
-        public int Damage(Map map, int dmg, bool allowNonPlayerInvulFrames) {
+        public int Damage(Map map, int dmg, bool allowNonPlayerInvulFrames = false) {
             // While the entity is invulnerable, all damage is ignored and 0 is returned.
             if(Time.Game - InvulnStartTime < Core.InvulnTime) {
                 return 0;

@@ -37,7 +37,7 @@ namespace LoreFinder.Graphics
             return atlas.Animations.ContainsKey(key);
         }
 
-        public void ChangeAnimation(string key, bool allowPlaythrough)
+        public void ChangeAnimation(string key, bool allowPlaythrough = false)
         {
             // Requesting the playing animation keeps it running and drops any pending switch.
             if (animation.Name == key)

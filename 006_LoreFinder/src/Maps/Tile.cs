@@ -5,6 +5,11 @@ namespace LoreFinder.Maps
     /// </summary>
     public class Tile
     {
+        /// <summary>
+        /// The side of a tile in map units, which are tiles.
+        /// </summary>
+        public const double Size = 1;
+
         public readonly Brivizo.DrawBucketing.Material Material;
         public readonly Brivizo.Rectangle Source;
 

@@ -1,5 +1,4 @@
 using Brivizo;
-using Brivizo.Json;
 using LoreFinderInterface;
 using LoreFinder.Entities;
 using LoreFinderGui;

@@ -46,5 +46,12 @@ namespace SuperBernieWorld
 		RoseSprite, FistSprite, RoseProjectileSprite, LavaSplashSprite,
 
 		SfxShoot, SfxReveal, BusSprite,
+
+		/// <summary>
+		/// Names the code also uses for the entries above.
+		/// </summary>
+		GreenMitchSprite = MitchSpriteGreen, GreenParaMitchSprite = ParaMitchSpriteGreen,
+		World1Bg = World1ParallaxBg, MusWalking = MusOverworld, MusTwospie = MusCastle,
+		Unknown = -1,
 	}
 }

@@ -84,27 +84,27 @@ namespace SuperBernieWorld {
 			Input.SetDeadzoneProcessing(DeadzoneProcessingStyle.Axial);
 
 			// Movement
-			Input.Bind(Key.Up, InputType.Pressed, Move, InputDirection.Up);
-			Input.Bind(Key.Down, InputType.Pressed, Move, InputDirection.Down);
-			Input.Bind(Key.Left, InputType.Pressed, Move, InputDirection.Left);
-			Input.Bind(Key.Right, InputType.Pressed, Move, InputDirection.Right);
+			Input.Bind(Key.Up, InputType.Down, Move, InputDirection.Up);
+			Input.Bind(Key.Down, InputType.Down, Move, InputDirection.Down);
+			Input.Bind(Key.Left, InputType.Down, Move, InputDirection.Left);
+			Input.Bind(Key.Right, InputType.Down, Move, InputDirection.Right);
 			Input.Bind(Key.Left, InputType.Released, Navigate, InputDirection.Left);
 			Input.Bind(Key.Up, InputType.Released, Navigate, InputDirection.Up);
 			Input.Bind(Key.Right, InputType.Released, Navigate, InputDirection.Right);
 			Input.Bind(Key.Down, InputType.Released, Navigate, InputDirection.Down);
 
-			Input.Bind(Key.I, InputType.Pressed, Move, InputDirection.Up); // ijkl
-			Input.Bind(Key.K, InputType.Pressed, Move, InputDirection.Down);
-			Input.Bind(Key.J, InputType.Pressed, Move, InputDirection.Left);
-			Input.Bind(Key.L, InputType.Pressed, Move, InputDirection.Right);
+			Input.Bind(Key.I, InputType.Down, Move, InputDirection.Up); // ijkl
+			Input.Bind(Key.K, InputType.Down, Move, InputDirection.Down);
+			Input.Bind(Key.J, InputType.Down, Move, InputDirection.Left);
+			Input.Bind(Key.L, InputType.Down, Move, InputDirection.Right);
 			Input.Bind(Key.J, InputType.Released, Navigate, InputDirection.Left);
 			Input.Bind(Key.I, InputType.Released, Navigate, InputDirection.Up);
 			Input.Bind(Key.L, InputType.Released, Navigate, InputDirection.Right);
 			Input.Bind(Key.K, InputType.Released, Navigate, InputDirection.Down);
 
 			// Buttons
-			Input.Bind(primaryAcceptKeys[0], InputType.Pressed, MainButton);
-			Input.Bind(primaryCancelKeys[0], InputType.Pressed, AltButton);
+			Input.Bind(primaryAcceptKeys[0], InputType.Down, MainButton);
+			Input.Bind(primaryCancelKeys[0], InputType.Down, AltButton);
 			Input.Bind(primaryAcceptKeys[0], InputType.Released, Accept);
 			Input.Bind(primaryCancelKeys[0], InputType.Released, Cancel);
 			Input.Bind(Key.Space, InputType.Released, Accept);
@@ -113,19 +113,19 @@ namespace SuperBernieWorld {
 			Input.Bind(Key.Escape, InputType.Released, Cancel);
 
 			// Gamepad
-			Input.Bind(GamepadButtons.DpadUp, InputType.Pressed, Move, InputDirection.Up, -1);
-			Input.Bind(GamepadButtons.DpadDown, InputType.Pressed, Move, InputDirection.Down, -1);
-			Input.Bind(GamepadButtons.DpadLeft, InputType.Pressed, Move, InputDirection.Left, -1);
-			Input.Bind(GamepadButtons.DpadRight, InputType.Pressed, Move, InputDirection.Right, -1);
+			Input.Bind(GamepadButtons.DpadUp, InputType.Down, Move, InputDirection.Up, -1);
+			Input.Bind(GamepadButtons.DpadDown, InputType.Down, Move, InputDirection.Down, -1);
+			Input.Bind(GamepadButtons.DpadLeft, InputType.Down, Move, InputDirection.Left, -1);
+			Input.Bind(GamepadButtons.DpadRight, InputType.Down, Move, InputDirection.Right, -1);
 			Input.Bind(GamepadButtons.DpadLeft, InputType.Released, Navigate, InputDirection.Left, -1);
 			Input.Bind(GamepadButtons.DpadUp, InputType.Released, Navigate, InputDirection.Up, -1);
 			Input.Bind(GamepadButtons.DpadRight, InputType.Released, Navigate, InputDirection.Right, -1);
 			Input.Bind(GamepadButtons.DpadDown, InputType.Released, Navigate, InputDirection.Down, -1);
 
-			Input.Bind(GamepadButtons.X, InputType.Pressed, AltButton);
-			Input.Bind(GamepadButtons.A, InputType.Pressed, MainButton);
-			Input.Bind(GamepadButtons.B, InputType.Pressed, AltButton);
-			Input.Bind(GamepadButtons.Y, InputType.Pressed, MainButton);
+			Input.Bind(GamepadButtons.X, InputType.Down, AltButton);
+			Input.Bind(GamepadButtons.A, InputType.Down, MainButton);
+			Input.Bind(GamepadButtons.B, InputType.Down, AltButton);
+			Input.Bind(GamepadButtons.Y, InputType.Down, MainButton);
 			Input.Bind(GamepadButtons.X, InputType.Released, Cancel);
 			Input.Bind(GamepadButtons.A, InputType.Released, Accept);
 			Input.Bind(GamepadButtons.B, InputType.Released, Cancel);

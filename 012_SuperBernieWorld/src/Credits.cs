@@ -267,7 +267,7 @@ namespace SuperBernieWorld
 				// Top-bar x runs from -64 to 320 as the alpha goes from 0 to 1. At 0.5 it is 128,
 				// the centre of the 256-pixel screen.
 				double dest = -64 + 384 * enemyPositionAlpha;
-				Core.MainFont.DrawAligned(oldInfo.Name, new Vector2(dest, 12), Color.White, alignX: HAlign.Center, alignY: VAlign.Middle);
+				Core.MainFont.DrawAligned(oldInfo.Name, new Vector2(dest, 12), Color.White, hAlign: HAlign.Center, vAlign: VAlign.Middle);
 
 				batch.Begin(blendState: null, samplerState: TextureFilter.Nearest, rasterizerState: null);
 				// Total width includes 16-pixel gaps between the sprites, so the group is centred
@@ -302,7 +302,7 @@ namespace SuperBernieWorld
 
 				// The bottom bar moves the opposite way, from 320 to -64, with its sprites flipped
 				// to face left.
-				Core.MainFont.DrawAligned(newInfo.Name, new Vector2(320 - 384 * enemyPositionAlpha, 240 - barHeight + 12), Color.White, alignX: HAlign.Center, alignY: VAlign.Middle);
+				Core.MainFont.DrawAligned(newInfo.Name, new Vector2(320 - 384 * enemyPositionAlpha, 240 - barHeight + 12), Color.White, hAlign: HAlign.Center, vAlign: VAlign.Middle);
 
 				batch.Begin(blendState: null, samplerState: TextureFilter.Nearest, rasterizerState: null);
 				totalWidth = 0;

@@ -154,7 +154,7 @@ namespace SuperBernieWorld
 		{
 			// Rounding after the clamp stops small errors from piling up. For example, 0.7+0.1 is
 			// stored as exactly 0.8.
-			Audio.SfxVolume = Calc.Round(Calc.Clamp(Audio.SfxVolume + 0.1, 0, 1) * 100) / 100;
+			Audio.SfxVolume = Calc.Round(Calc.Clamp(Audio.SfxVolume + 0.1, 0, 1) * 100) / 100.0;
 			sfxVolume.Text = $"Sfx Volume: {Calc.Round(Audio.SfxVolume * 100)}%";
 			// A failed save is ignored; the new volume still applies for this session.
 			try
@@ -168,7 +168,7 @@ namespace SuperBernieWorld
 
 		private void DecreaseSfxVolume()
 		{
-			Audio.SfxVolume = Calc.Round(Calc.Clamp(Audio.SfxVolume - 0.1, 0, 1) * 100) / 100;
+			Audio.SfxVolume = Calc.Round(Calc.Clamp(Audio.SfxVolume - 0.1, 0, 1) * 100) / 100.0;
 			sfxVolume.Text = $"Sfx Volume: {Calc.Round(Audio.SfxVolume * 100)}%";
 			try
 			{
@@ -181,7 +181,7 @@ namespace SuperBernieWorld
 
 		private void IncreaseMusicVolume()
 		{
-			Audio.MusicVolume = Calc.Round(Calc.Clamp(Audio.MusicVolume + 0.1, 0, 1) * 100) / 100;
+			Audio.MusicVolume = Calc.Round(Calc.Clamp(Audio.MusicVolume + 0.1, 0, 1) * 100) / 100.0;
 			musVolume.Text = $"Music Volume: {Calc.Round(Audio.MusicVolume * 100)}%";
 			try
 			{
@@ -194,7 +194,7 @@ namespace SuperBernieWorld
 
 		private void DecreaseMusicVolume()
 		{
-			Audio.MusicVolume = Calc.Round(Calc.Clamp(Audio.MusicVolume - 0.1, 0, 1) * 100) / 100;
+			Audio.MusicVolume = Calc.Round(Calc.Clamp(Audio.MusicVolume - 0.1, 0, 1) * 100) / 100.0;
 			musVolume.Text = $"Music Volume: {Calc.Round(Audio.MusicVolume * 100)}%";
 			try
 			{

@@ -9,16 +9,16 @@ namespace Brivizo.Tests.Common
 {
 	public class StorageTests
 	{
-		static readonly string folder = Path.Combine(Path.GetTempPath(), "brivizo-storage-" + Guid.NewGuid().ToString("N"));
+		internal static readonly string Folder = Path.Combine(Path.GetTempPath(), "brivizo-storage-" + Guid.NewGuid().ToString("N"));
 
 		/// <summary>
 		/// The store lives in the storage folder under the configuration home, here a new
-		/// temporary one.
+		/// temporary one; the games' tests store there too.
 		/// </summary>
 		static StorageTests()
 		{
-			Directory.CreateDirectory(folder);
-			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", folder);
+			Directory.CreateDirectory(Folder);
+			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Folder);
 		}
 
 		public class Scores : IMappable<Scores>
@@ -42,7 +42,7 @@ namespace Brivizo.Tests.Common
 			storage.Write("Volume", "60");
 			Assert.Equal("80", storage.ReadText("/volume"));
 			Assert.Equal("60", LocalStorage.ReadText("StorageTests/Volume"));
-			Assert.True(System.IO.File.Exists(Path.Combine(folder, "LandeRel", "storage.db")));
+			Assert.True(System.IO.File.Exists(Path.Combine(Folder, "LandeRel", "storage.db")));
 
 			var text = string.Concat(Enumerable.Repeat("tile 1, tile 2; ", 40)) + "é ✓";
 			storage.Write("packed", text, StorageEncoding.LZStringBase64);

@@ -6,6 +6,7 @@ namespace SuperBernieWorld.Entities
 	public enum CollisionBoxStyle
 	{
 		Default,
+		Full = Default,
 		Projectile,
 	}
 }

@@ -82,7 +82,7 @@ namespace SuperBernieWorld.Maps
 			File.Load<TextFile>(file, (f) =>
 			{
 				var s = (f as FileResult<TextFile>).Value.Contents;
-				this.jsonData = Serialization.Json.Parse(s);
+				this.jsonData = Json.Parse(s);
 				TiledMapReader.LoadTilesets(this.jsonData, this);
 				this.FinalizeContent();
 			});

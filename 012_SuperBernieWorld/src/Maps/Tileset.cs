@@ -139,7 +139,7 @@ namespace SuperBernieWorld.Maps
 					int tileIndex;
 					
 					if (!Calc.TryParseInt(key, out tileIndex))
-						throw new FileLoadException($"Error in object tileset '{((String)data.Get("name", true)) ?? "<null>"}': key '{key}' was not an integer");
+						throw new System.IO.FileLoadException($"Error in object tileset '{((String)data.Get("name", true)) ?? "<null>"}': key '{key}' was not an integer");
 					
 					// Count becomes highest key + 1, so gaps between keys still fall inside the
 					// tileset's id range.

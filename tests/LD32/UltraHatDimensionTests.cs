@@ -91,7 +91,12 @@ namespace Brivizo.Tests.UltraHatDimension
 			}
 		}
 
-		static readonly string TestFolder = Path.GetDirectoryName(typeof(UltraHatDimensionTests).Assembly.Location) + Path.DirectorySeparatorChar;
+		static readonly string TestFolder = Path.GetDirectoryName(typeof(UltraHatDimensionTests).Assembly.Location);
+
+		/// <summary>
+		/// The game's own output folder, with its Content/ and Maps/.
+		/// </summary>
+		static readonly string ProgramFolder = Path.GetFullPath(Path.Combine(TestFolder, "..", "..", "..", "013_LD32", "bin", Path.GetFileName(TestFolder))) + Path.DirectorySeparatorChar;
 
 		readonly List<string> folders = new List<string>();
 
@@ -123,11 +128,11 @@ namespace Brivizo.Tests.UltraHatDimension
 			var folder = folders.Last();
 			LD32.Program.OutputPath = folder;
 			LD32.Program.TempPath = folder + "Content" + Path.DirectorySeparatorChar + "Temp";
-			// The game reads Content/ beside the application, here the tests' folder, where the build
-			// copies it; the test host's own folder is the application's.
+			// The game reads Content/ beside the application, here its output folder; the test host's own
+			// folder is the application's.
 			var setup = (AppDomainSetup)typeof(AppDomain).GetProperty("SetupInformationNoCopy", Private).GetValue(AppDomain.CurrentDomain);
 			var appBase = setup.ApplicationBase;
-			setup.ApplicationBase = TestFolder;
+			setup.ApplicationBase = ProgramFolder;
 			var run = new UhdRun(steps);
 			var directory = Environment.CurrentDirectory;
 			try
@@ -553,7 +558,7 @@ namespace Brivizo.Tests.UltraHatDimension
 				// No Maps folder in the storage folder: no maps found.
 				r => (Environment.CurrentDirectory = LD32.Program.OutputPath) != null, customMaps,
 				r => r.Scene<CustomMapSelect>() != null, Check(r => Assert.Empty(maps(r))), Keys(K.SDLK_ESCAPE),
-				r => (Environment.CurrentDirectory = TestFolder) != null, customMaps,
+				r => (Environment.CurrentDirectory = ProgramFolder) != null, customMaps,
 				r => r.Scene<CustomMapSelect>() != null,
 				Check(r => Assert.Equal("Placeholder Pack (placeholder.zip), by the build: 2 levels", maps(r).Single().ToString())),
 				Keys(K.SDLK_RETURN), r => r.Scene<MapSelect>() != null,
@@ -582,7 +587,7 @@ namespace Brivizo.Tests.UltraHatDimension
 			var storage = Path.Combine(config, "Ultra Hat Dimension") + Path.DirectorySeparatorChar;
 			Func<string, Process> start = args =>
 			{
-				var info = new ProcessStartInfo("mono", "LD32.exe " + args) { WorkingDirectory = TestFolder, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+				var info = new ProcessStartInfo("mono", "LD32.exe " + args) { WorkingDirectory = ProgramFolder, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
 				info.EnvironmentVariables["XDG_CONFIG_HOME"] = config;
 				return Process.Start(info);
 			};

@@ -119,7 +119,7 @@ namespace Brivizo
 
 		/// <summary>
 		/// Forgets the asset of that name and disposes it when it is disposable. unloadShaderPrograms
-		/// is for effect assets, which this manager does not load.
+		/// is for effect assets, whose programs stay compiled.
 		/// </summary>
 		public virtual void Unload(string assetName, bool unloadShaderPrograms = false)
 		{

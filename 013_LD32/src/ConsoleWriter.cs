@@ -25,6 +25,11 @@ namespace LD32
 			console.Write(value);
 		}
 		
+		public override void WriteLine(string value)
+		{
+			Write(value + NewLine);
+		}
+		
 		public override void Write(char value)
 		{
 			base.Write(value);

@@ -411,8 +411,8 @@ namespace Brivizo.Tests.UltraHatDimension
 			var right = Key(K.SDLK_RIGHT);
 			Fab fab = null;
 			Func<UhdRun, bool> findFab = r => (fab = r.Scene<LevelScene>().Entities.OfType<Fab>().Single()) != null;
-			LD32.Program.SkipArgument = "3-1";
-			Run(null, ThroughTextsTo("3-1"), findFab,
+			LD32.Program.SkipArgument = "5-1";
+			Run(null, ThroughTextsTo("5-1"), findFab,
 				// Bea takes the hat D and pushes guest D to Fab, whose hat A it beats.
 				right, right, right,
 				r => !r.Scene<LevelScene>().Entities.Contains(fab),
@@ -420,7 +420,7 @@ namespace Brivizo.Tests.UltraHatDimension
 				Key(K.SDLK_DOWN), Key(K.SDLK_DOWN), right, right, right, right, right, right, right,
 				r => r.Scene<LevelScene>().Finished,
 				r => r.Scene<Hud>().PressAnyKey && r.Press(K.SDLK_SPACE),
-				ThroughTextsTo("3-2"), findFab,
+				ThroughTextsTo("5-2"), findFab,
 				// Guest C beats Fab's last hat, D.
 				right, right, right,
 				Check(r => Assert.Equal(600, r.Scene<LevelScene>().Level.Map.Layers[0][1, 1])),
@@ -595,9 +595,11 @@ namespace Brivizo.Tests.UltraHatDimension
 			// tiledefs.json is no map: making its level fails.
 			using (var game = start("-map tiledefs"))
 			{
-				game.StandardOutput.ReadToEnd();
+				var output = game.StandardOutput.ReadToEnd();
 				game.WaitForExit();
 				Assert.NotEqual(0, game.ExitCode);
+				// The console shows what run.log holds.
+				Assert.Equal(System.IO.File.ReadAllText(storage + "run.log"), output);
 			}
 			Assert.Contains("Command line arguments: -map tiledefs", System.IO.File.ReadAllText(storage + "run.log"));
 			Assert.Contains("NullReferenceException", System.IO.File.ReadAllText(storage + "crash.log"));
@@ -621,7 +623,9 @@ namespace Brivizo.Tests.UltraHatDimension
 			Assert.Contains("Starting 2-2 intermission", System.IO.File.ReadAllText(storage + "run.log"));
 
 			LD32.Program.UnlockAll = true;
-			Run(null, r => r.Scene<Title>() != null, Check(r => Assert.True(r.Scene<Title>().Floor5Unlocked)));
+			// Every floor opens and lists its own stages only.
+			Run(null, r => r.Scene<Title>() != null && Enumerable.Range(0, 4).All(i => r.Press(K.SDLK_DOWN)) && r.Press(K.SDLK_RETURN),
+				r => r.Scene<MapSelect>() != null, Check(r => Assert.Equal(new[] { "5-1", "5-2" }, r.Scene<MapSelect>().Levels.Select(l => l.Stage))));
 		}
 
 		[Fact]

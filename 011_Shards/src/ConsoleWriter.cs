@@ -22,6 +22,11 @@ namespace Shards
             console.Write(value);
         }
 
+        public override void WriteLine(string value)
+        {
+            Write(value + NewLine);
+        }
+
         public override void Write(char value)
         {
             base.Write(value);

@@ -52,6 +52,8 @@ namespace Brivizo.Tests.ShardsGame
 				if (!program.HasExited)
 					program.Kill();
 				program.WaitForExit();
+				// The console shows what shards.log holds.
+				Assert.Equal(System.IO.File.ReadAllText(log), program.StandardOutput.ReadToEnd());
 				return text;
 			}
 		}

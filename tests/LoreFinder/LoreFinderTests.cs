@@ -307,7 +307,8 @@ namespace Brivizo.Tests.LoreFinderGame
 
 			var library = Assets.Maps[1, 4];
 			Assert.Equal(new[] { new Point(9, 12), new Point(14, 8), new Point(19, 12) }, library.TeleportLocations);
-			Assert.All(library.Entities.OfType<Door>(), d => Assert.True(d.BossDoor));
+			// The way in starts the boss; the way out is only opened by his fall.
+			Assert.Equal(new[] { true, false }, library.Entities.OfType<Door>().Select(d => d.BossDoor));
 			Assert.Equal(35, library.Entities.OfType<Cultist>().Single().HP);
 		}
 

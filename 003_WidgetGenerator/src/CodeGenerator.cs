@@ -229,8 +229,8 @@ namespace {0} {{
                         // Only the strings that start with "(" and end with "}" have their $ and @
                         // references rewritten. Other plain values are written as they are.
                         if (prop.Value.Value is UiPropertyValueString && 
-                            ((string)prop.Value.Value).StartsWith("(") && 
-                            ((string)prop.Value.Value).EndsWith("}"))
+                            prop.Value.Value.ToString().StartsWith("(") && 
+                            prop.Value.Value.ToString().EndsWith("}"))
                         {
                             builder.AppendFormat(fmtProp, name, prop.Name, ReplaceCodeReferences(prop.Value.ToString(), widget));
                         }

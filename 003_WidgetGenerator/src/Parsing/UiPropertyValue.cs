@@ -361,7 +361,7 @@ namespace WidgetGenerator.Parsing
 
                 default:
                     {
-                        if (value.StartsWith("(") && value.EndsWith("}"))
+                        if (value.Trim().StartsWith("(") && value.Trim().EndsWith("}"))
                         {
                             return value.Trim();
                         }

@@ -102,9 +102,14 @@ namespace Brivizo.Collections
 		/// </summary>
 		public bool Contains(T item)
 		{
-			// This searches the whole backing array, not just the Count live items, so a
-			// default(T) left in an unused slot can match.
-			return this.buffer.Contains(item);
+			// This searches only the Count live items, so a default(T) left in an unused slot
+			// cannot match.
+			for (int i = 0; i < count; i++)
+			{
+				if (EqualityComparer<T>.Default.Equals(this[i], item))
+					return true;
+			}
+			return false;
 		}
 
 		/// <summary>

@@ -202,7 +202,7 @@ namespace Brivizo
             // A null destination is left as is, and the source is ignored.
             if (dest == null) return;
 
-            // A boxed value type is swapped for a new default instance of its type. Fields are
+            // A boxed value type is swapped for a boxed copy of its current value. Fields are
             // written on that box and handed back through destT at the end.
             if (!IsDynamicMap(dest) && ((object)dest).GetType()._IsValueType()) dest = CreateValue(dest);
 
@@ -276,7 +276,7 @@ namespace Brivizo
 
         private static object CreateValue(object obj)
         {
-            return Activator.CreateInstance(obj.GetType());
+            return RuntimeHelpers.GetObjectValue(obj);
         }
 
         private static object GetObject(ref dynamic dest, string key)
@@ -320,7 +320,11 @@ namespace Brivizo
                 // The value is converted to the field's type with the invariant culture. For
                 // example, a parsed 3.0 stored into an int field becomes 3, and 2.5 becomes 2
                 // under Convert's round-half-to-even rule.
-                dynamic fieldValue = Convert.ChangeType(value, field.FieldType, CultureInfo.InvariantCulture);
+                object rawValue = value;
+                var targetType = Nullable.GetUnderlyingType(field.FieldType) ?? field.FieldType;
+                object fieldValue = rawValue == null ? null
+                    : targetType.IsEnum ? Enum.ToObject(targetType, Convert.ChangeType(rawValue, Enum.GetUnderlyingType(targetType), CultureInfo.InvariantCulture))
+                    : Convert.ChangeType(rawValue, targetType, CultureInfo.InvariantCulture);
                 field.SetValue(d, fieldValue);
             }
         }

@@ -23,6 +23,10 @@ namespace Brivizo.Tests.Common
 			Assert.Contains("public static class Menu", code);
 			Assert.Contains("Brivizo.Gui.Widget.Create(\"MyGame.Gui.MainWidget\", null)", code);
 			Assert.Contains("context.Quit();", code);
+			// A string may end in an escaped backslash, as a folder's path does.
+			code = Compile("flow Menu\nnamespace MyGame.Gui\n\nMain : MainWidget {\n  actions: {\n    Start: view(Options, title = \"C:\\\\\")\n    Quit: func(context.Quit();)\n  }\n}\n\nOptions {\n  actions: {\n    Home: view(Main)\n  }\n}\n");
+			Assert.Contains("\"C:\\\\\"", code);
+			Assert.Contains("context.Quit();", code);
 		}
 
 		[Fact]

@@ -162,7 +162,7 @@ namespace Brivizo.Gui.FlowLang.Lexing
                 }
                 else
                 {
-                    if (c == '\\' && Peek() == '\"')
+                    if (c == '\\' && !EndOfFile)
                     {
                         word.Append(Advance());
                         continue;

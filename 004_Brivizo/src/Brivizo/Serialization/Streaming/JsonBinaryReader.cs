@@ -145,7 +145,7 @@ namespace Brivizo.Serialization.Streaming
 		{
 			do
 			{
-				if (tokenType == BinJsonToken.ArrayOpen || tokenType == BinJsonToken.TypedArrayOpen)
+				if (tokenType == BinJsonToken.ArrayOpen || (tokenType == BinJsonToken.TypedArrayOpen && typedArrayType == BinJsonFixedArray.Any))
 				{
 					skipStack.Push(BinJsonToken.ArrayOpen);
 					BeginReadArray();

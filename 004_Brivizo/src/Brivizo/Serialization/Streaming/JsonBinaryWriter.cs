@@ -1121,14 +1121,14 @@ namespace Brivizo.Serialization.Streaming
 
 		/// <summary>
 		/// Copies this writer's bytes into another writer as raw data. When key is given, the key
-		/// header is written into this writer first, so it becomes part of the copied bytes rather
-		/// than being written into the target. Requires the backing stream to be an IBinaryStream
+		/// header is written into the target first, so it precedes the copied bytes.
+		/// Requires the backing stream to be an IBinaryStream
 		/// or a MemoryStream; anything else throws InvalidOperationException.
 		/// </summary>
 		public void WriteTo(JsonBinaryWriter writer, string key = null)
 		{
 			if (key != null)
-				WriteKey(key);
+				writer.WriteKey(key);
 
 			var readStream = json.Stream as IBinaryStream;
 			var readStreamMs = json.Stream as MemoryStream;

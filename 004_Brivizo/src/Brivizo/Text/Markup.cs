@@ -122,7 +122,7 @@ namespace Brivizo.Text
 			// This scans back far enough to catch a tag that starts before index and still covers
 			// it. The range is clamped at 0 so the start of the string is not overrun.
 			for (int i = Math.Max(0, index - MaxMarkupLength + 1); i < index + 1; i++)
-				if (str[i] == StartChar && (tag = Read(str, i)) != null && i + tag.Length >= index)
+				if (str[i] == StartChar && (tag = Read(str, i)) != null && i + tag.Length > index)
 					return true;
 			tag = null;
 			return false;
@@ -154,7 +154,10 @@ namespace Brivizo.Text
 			for (int i = index; i < end; i++)
 			{
 				if (str[i] == StartChar && (tag = Read(str, i)) != null)
+				{
 					tags.Add(tag);
+					i += tag.Length - 1;
+				}
 			}
 
 			return tags;
@@ -393,7 +396,11 @@ namespace Brivizo.Text
 									else if (value.Value == 16)
 										SizeToCode(str, cpy, ref i, ref last, 4, maxSize);
 									else if (value.Value >= 0 && value.Value <= 7 || value.Value >= 64 && value.Value <= 73)
+									{
 										MarkupToCode(str, cpy, ref i, ref last, Write((MarkupType) value.Value));
+										i += 2;
+										last = i + 1;
+									}
 									break;
 								case 'R':
 								case 'r':
@@ -534,8 +541,8 @@ namespace Brivizo.Text
 
 					cpy.Append(tag.ToText());
 
-					// ReadAll returns every tag start in range, so a later tag could begin inside
-					// an earlier one. That case would make last move backwards.
+					// ReadAll skips past each tag it finds, so tags do not overlap and last only
+					// moves forward.
 					last = tag.Index + tag.Length;
 				}
 

@@ -8,7 +8,7 @@ namespace Brivizo.Text
     /// <summary>
     /// Template for converting text with inline style codes: Convert drives the scan and subclasses
     /// emit the output format through the abstract hooks, called in order Header, ColorTable (only
-    /// when HasColorTable), BeginBody, Newline/OpenMarkup per code, Footer.
+    /// when HasColorTable), BeginBody, Newline/OpenMarkup per code, EndBody, Footer.
     /// </summary>
     public abstract class MarkupConverter
     {
@@ -122,6 +122,7 @@ namespace Brivizo.Text
             if (end - start > 0)
                 AppendTextFragment(cpy, str, start, end - start);
 
+            EndBody(colors, hasDefaultColor, cpy, str, index, length, formatting, align);
             Footer(colors, hasDefaultColor, cpy, str, index, length, formatting, align);
 
             return cpy.ToString();

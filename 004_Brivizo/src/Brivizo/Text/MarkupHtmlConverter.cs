@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 using Brivizo.Gui;
 using System.Collections.Generic;
@@ -88,7 +89,7 @@ namespace Brivizo.Text
                     cpy.Append("<u>");
                 // The font element is always opened when formatting is given, even at default
                 // size, and Footer always closes it.
-                cpy.AppendFormat("<font style=\"font-size: {0}pt\">", formatting.Size);
+                cpy.AppendFormat(CultureInfo.InvariantCulture, "<font style=\"font-size: {0}pt\">", formatting.Size);
                 if (hasDefaultColor)
                     cpy.AppendFormat("<span style=\"color: #{0}\">", formatting.Color.Value.ToRGBHex());
             }
@@ -162,7 +163,7 @@ namespace Brivizo.Text
                         {
                             if ( size != null )
                                 cpy.Append( "</font>" );
-                            cpy.AppendFormat("<font style=\"font-size: {0}pt\">", markup.Size);
+                            cpy.AppendFormat(CultureInfo.InvariantCulture, "<font style=\"font-size: {0}pt\">", markup.Size);
                             size = markup.Size;
                         }
                 // Switching color closes the previous span first, so at most one code-opened span
@@ -222,30 +223,30 @@ namespace Brivizo.Text
         {
             // Code-opened tags are closed before the base-formatting tags, which were opened first
             // in BeginBody.
-            if ( boldOpen )
+            if ( color != null )
             {
-                cpy.Append( "</b>" );
-                boldOpen = false;
-            }
-            if ( italicOpen )
-            {
-                cpy.Append( "</i>" );
-                italicOpen = false;
-            }
-            if ( underlineOpen )
-            {
-                cpy.Append( "</u>" );
-                underlineOpen = false;
+                cpy.Append( "</span>" );
+                color = null;
             }
             if ( size != null )
             {
                 cpy.Append( "</font>" );
                 size = null;
             }
-            if ( color != null )
+            if ( underlineOpen )
             {
-                cpy.Append( "</span>" );
-                color = null;
+                cpy.Append( "</u>" );
+                underlineOpen = false;
+            }
+            if ( italicOpen )
+            {
+                cpy.Append( "</i>" );
+                italicOpen = false;
+            }
+            if ( boldOpen )
+            {
+                cpy.Append( "</b>" );
+                boldOpen = false;
             }
 
             // Base tags close in the reverse of BeginBody's order: span, font, u, i, b.

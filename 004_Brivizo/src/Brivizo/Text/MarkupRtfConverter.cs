@@ -80,7 +80,7 @@ namespace Brivizo.Text
                 if (formatting.Italic)
                     cpy.Append("\\i ");
                 if (formatting.Underline)
-                    cpy.Append("\\u ");
+                    cpy.Append("\\ul ");
                 cpy.AppendFormat("\\fs{0} ", SizeToRtf(formatting.Size));
                 // \cf0 selects the automatic color when there is no default color.
                 cpy.Append(hasDefaultColor ? "\\cf1 " : "\\cf0 ");
@@ -94,17 +94,19 @@ namespace Brivizo.Text
 
         protected override void OpenMarkup(ref int i, MarkupTag markup, List<Color> colors, bool hasDefaultColor, System.Text.StringBuilder cpy, string str, int index, int length, Formatting formatting, TextAlign align)
         {
-            // ResetAll restores the base formatting rather than clearing it, and it reads
-            // formatting without a null check.
+            // ResetAll restores the base formatting rather than clearing it; with no base
+            // formatting it restores the plain character defaults.
             if (markup.ResetAll)
             {
-                if (formatting.Bold)
-                    cpy.Append("\\b ");
-                if (formatting.Italic)
-                    cpy.Append("\\i ");
-                if (formatting.Underline)
-                    cpy.Append("\\u ");
-                cpy.AppendFormat("\\fs{0} ", SizeToRtf(formatting.Size));
+                if (formatting == null)
+                    cpy.Append("\\plain ");
+                else
+                {
+                    cpy.Append(formatting.Bold ? "\\b " : "\\b0 ");
+                    cpy.Append(formatting.Italic ? "\\i " : "\\i0 ");
+                    cpy.Append(formatting.Underline ? "\\ul " : "\\ulnone ");
+                    cpy.AppendFormat("\\fs{0} ", SizeToRtf(formatting.Size));
+                }
                 cpy.Append(hasDefaultColor ? "\\cf1 " : "\\cf0 ");
             }
             else
@@ -114,12 +116,12 @@ namespace Brivizo.Text
                 if (markup.Italic)
                     cpy.Append(markup.Reset ? "\\i0 " : "\\i ");
                 if (markup.Underline)
-                    cpy.Append(markup.Reset ? "\\u0 " : "\\u ");
+                    cpy.Append(markup.Reset ? "\\ulnone " : "\\ul ");
                 if (markup.IsColor)
                     if ( markup.Color.HasValue || markup.Reset )
                         cpy.AppendFormat("\\cf{0} ", markup.Reset ? (hasDefaultColor ? 1 : 0) : colors.IndexOf(markup.Color.Value) + 1);
                 if (markup.IsSize)
-                    if ( markup.Size > 0 || markup.Reset )
+                    if ( markup.Reset ? formatting != null : markup.Size > 0 )
                         cpy.AppendFormat("\\fs{0} ", SizeToRtf(markup.Reset ? formatting.Size : markup.Size));
             }
         }

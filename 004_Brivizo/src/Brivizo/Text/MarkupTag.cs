@@ -56,7 +56,7 @@ namespace Brivizo.Text
                 return Markup.Color( Color );
             // Style bits are clamped to 0..7 and the Reset flag is restored through the 0b01000000
             // bit.
-            return Markup.Write( (MarkupType)(Calc.Clamp( (int)Type, 0, 7 ) | (Reset ? 0b01000000 : 0)) );
+            return Markup.Write( (MarkupType)(Calc.Clamp( (int)Type & 7, 0, 7 ) | (Reset ? 0b01000000 : 0)) );
         }
 
         public string ToText()

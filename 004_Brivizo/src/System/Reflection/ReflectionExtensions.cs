@@ -288,7 +288,7 @@ namespace System.Reflection
         /// Gets all methods in the given type, returning the first method that matches the given criteria. (for compat with old impl)
         /// </summary>
         public static MethodInfo GetMethod(this Type type, string name, bool ignoreCase) {
-            var bindingAttr = BindingFlags.Default;
+            var bindingAttr = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
             if (ignoreCase) bindingAttr |= BindingFlags.IgnoreCase;
             // This resolves to the platform's Type.GetMethod(string, BindingFlags), not the
             // four-argument overload below.

@@ -17,9 +17,11 @@ namespace UniPrep
 
 		public override void Parse(Parser parser)
 		{
-			// Always consumes a Define token, even when Type is DefineBlank. The fixed offset of 8
-			// is the length of "#define".
-			Expression = parser.Consume(DirectiveType.Define).Value.Substring(8).Trim();
+			// Always consumes a Define token, even when Type is DefineBlank. The directive keyword
+			// is skipped up to the first whitespace that follows it.
+			string line = parser.Consume(DirectiveType.Define).Value.Trim();
+			int start = line.IndexOfAny(new[] { ' ', '\t' });
+			Expression = start < 0 ? string.Empty : line.Substring(start).Trim();
 			Macro = new MacroParser(Expression);
 			Macro.Parse(Type == DirectiveType.DefineBlank);
 		}

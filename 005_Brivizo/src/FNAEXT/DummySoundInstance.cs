@@ -71,8 +71,8 @@ namespace Brivizo.FNAEXT
 		}
 
 		/// <summary>
-		/// Polled by FNAAudio.CheckEnded. Once elapsed time reaches the duration, the instance
-		/// stops and is removed from its manager.
+		/// Polled by FNAAudio.CheckEnded. Once elapsed time reaches the duration, a looping
+		/// instance restarts its timer; any other instance stops and is removed from its manager.
 		/// </summary>
 		public void CheckEnded()
 		{
@@ -81,7 +81,14 @@ namespace Brivizo.FNAEXT
 				bool ended = instance.Ended;
 				if(state != Brivizo.Audio.AudioState.Stopped && ended)
 				{
-					Stop();
+					if (loops)
+					{
+						instance.Stop();
+						if (state == Brivizo.Audio.AudioState.Playing)
+							instance.Play();
+					}
+					else
+						Stop();
 				}
 			}
 			else if(state != Brivizo.Audio.AudioState.Stopped)

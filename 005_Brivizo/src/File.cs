@@ -183,6 +183,7 @@ namespace Brivizo {
 		static void FileLoaded<T>(FileResult<T> result) where T : class, IFileResult {
 			loadingList.Remove(result);
 			if (result.Error == null) {
+				try {
 				if (result.Type == FileType.Canvas) {
 					var cv = ImageToCanvas(result);
 					var res = result.InvokeConstructor(cv);
@@ -209,6 +210,9 @@ namespace Brivizo {
 					result.SetValue(res);
 				}
 				result.Loaded = true;
+				} catch (Exception e) {
+					result.Error = e;
+				}
 			}
 			// The raw bytes, string or audio handle is released whether the load succeeded or
 			// failed, so only the constructed value stays reachable.

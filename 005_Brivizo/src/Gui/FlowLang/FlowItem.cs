@@ -56,8 +56,8 @@ namespace Brivizo.Gui.FlowLang {
       if (value is T) {
         return (T)value;
       }
-      // Outcomes of conversions are cached per (source type, target type) pair, so a pair that
-      // failed once is not tried again; a pair that succeeded is still converted each time.
+      // Successful conversions are cached per (source type, target type) pair; a failure may depend
+      // on the value, so it is not cached, and each value is still converted.
       CastTypes cast = new CastTypes(value.GetType(), typeof(T));
       bool prevCast;
       if (canCast.TryGetValue(cast, out prevCast)) {
@@ -73,7 +73,9 @@ namespace Brivizo.Gui.FlowLang {
         ret = default(T);
         prevCast = false;
       }
-      canCast[cast] = prevCast;
+      if (prevCast) {
+        canCast[cast] = prevCast;
+      }
       return ret;
     }
 

@@ -421,6 +421,7 @@ namespace Brivizo.Gui.Generation
 			Properties = new List<UiProperty>();
 			Children = new List<UiWidget>();
 			this.Parent = parent;
+			this.Prev = prev;
 		}
 
 		public override string ToString()

@@ -272,7 +272,7 @@ namespace Brivizo.Gui
 			Dictionary<int, SpriteFontGlyph> d2 = null;
 			SpriteFontGlyph glyph;
 			// Entries are rebuilt when missing or invalidated after their atlas region was freed.
-			if (!d.TryGetValue(chr, out d2) || !d2.TryGetValue(styleIndex, out glyph) || glyph.Invalidated)
+			if (!d.TryGetValue(chr, out d2) || !d2.TryGetValue(styleIndex, out glyph) || glyph == null || glyph.Invalidated)
 			{
 				if (!d.ContainsKey(chr))
 				{
@@ -444,7 +444,7 @@ namespace Brivizo.Gui
 								case Escape.CarriageReturn:
 
 									posX2 = posX;
-									posY += metrics.Linespace * scale;
+									posY += metrics.Linespace;
 
 									if (chr.Current == Escape.CarriageReturn && chr.Next == Escape.Linefeed)
 									{
@@ -458,16 +458,16 @@ namespace Brivizo.Gui
 
 										if (glyph != null)
 										{
-											var advance = glyph.Metrics.AdvanceWidth;
+											var advance = glyph.Metrics.AdvanceWidth * scale;
 
 											if (format.Kerning && chr.Next > 0)
 											{
 												var kerning = GetKerning(chr.Current, chr.Next, format, scale);
 												if (kerning != 0)
 												{
-													// GetKerning has already applied scale, so this
-													// multiplies by scale a second time.
-													advance += kerning * scale;
+													// GetKerning has already applied scale, so it
+													// is added as is.
+													advance += kerning;
 												}
 											}
 
@@ -514,7 +514,7 @@ namespace Brivizo.Gui
 										// highlights stay in line with the text drawn later.
 										if (chr.Index >= selection.Start && chr.Index < selection.End)
 										{
-											var rect = new RectangleF(posX2, posY - (metrics2.Ascent * scale), advance * scale, metrics2.Linespace * scale);
+											var rect = new RectangleF(posX2, posY - metrics2.Ascent, advance, metrics2.Linespace);
 											if (chr.Index >= visibleStartIndex && chr.Index < visibleEndIndex)
 											{
 												batch.DrawRectangle(rect, selectionColor.Value);

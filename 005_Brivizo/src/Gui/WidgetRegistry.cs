@@ -125,10 +125,10 @@ namespace Brivizo.Gui
 				GenProperty(str, widget, self, prop);
 			}
 
-			// setPosition is called only when the position or size has changed since the last
-			// layout. The screen position builds on the parent's _screenx and _screeny, so a
+			// setPosition is called only when the position, size or parent's screen position has
+			// changed since the last layout. The screen position builds on the parent's _screenx and _screeny, so a
 			// parent must be laid out before its children.
-			str.AppendLine("\tif this._lastx ~= this._x or this._lasty ~= this._y or this._lastwidth ~= this._width or this._lastheight ~= this._height then");
+			str.AppendLine("\tif this._lastx ~= this._x or this._lasty ~= this._y or this._lastwidth ~= this._width or this._lastheight ~= this._height or this._screenx ~= this.parent._screenx + this._x or this._screeny ~= this.parent._screeny + this._y then");
 			str.AppendLine("\t\tthis._screenx = this.parent._screenx + this._x");
 			str.AppendLine("\t\tthis._screeny = this.parent._screeny + this._y");
 
@@ -345,7 +345,15 @@ namespace Brivizo.Gui
 			{
 				// GetTypes throws ReflectionTypeLoadException if any type in an assembly cannot be
 				// loaded.
-				var types = asm.GetTypes();
+				Type[] types;
+				try
+				{
+					types = asm.GetTypes();
+				}
+				catch (ReflectionTypeLoadException ex)
+				{
+					types = ex.Types.Where(x => x != null).ToArray();
+				}
 				foreach (var t in types)
 				{
 					if (t.IsPublic)

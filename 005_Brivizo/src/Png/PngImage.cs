@@ -249,7 +249,7 @@ namespace Brivizo.Png {
                     for (int py = 0; py < passHeight; py++)
                     {
                         int srcBitOffset = 0;
-                        int dstBitOffset = offsetX;
+                        int dstBitOffset = offsetX * shift;
                         while (srcBitOffset < srcBitOffsetMax)
                         {
                             SetPixelBits(passData, srcBitOffset, passScanOffset,
@@ -267,22 +267,22 @@ namespace Brivizo.Png {
         }
         /// <summary>
         /// Bit offsets are split into a byte index and a bit position within that byte. For
-        /// example, srcbits 13 gives byte 1, shift 5. The value is ORed into dest, so bits already
-        /// set there stay set.
+        /// example, srcbits 13 gives byte 1 of the row, bit 5 from the high end. The value is ORed
+        /// into dest, so bits already set there stay set.
         /// </summary>
         private static void SetPixelBits(BinaryData source, int srcbits,
             int srcScanStart, BinaryData dest, int dstbits, int dstScanStart,
             int bpp, int mask) {
 
             // Extract bits
-            int srcshift = srcbits % 8;
-            int srcindex = (srcbits / 8);
+            int srcshift = 8 - bpp - (srcbits % 8);
+            int srcindex = srcScanStart + (srcbits / 8);
             int extract = (mask << srcshift);
             int desc = ((source[srcindex] & extract) >> srcshift);
 
             // Save bits
-            int dstshift = dstbits % 8;
-            int dstindex = (dstbits / 8);
+            int dstshift = 8 - bpp - (dstbits % 8);
+            int dstindex = dstScanStart + (dstbits / 8);
             dest[dstindex] = (byte)(dest[dstindex] | (desc << dstshift));
         }
         private static BinaryData ReadImageData(BinaryData data,
@@ -352,7 +352,11 @@ namespace Brivizo.Png {
                     int upOffset = dst - bytes;
                     if (upOffset < 0) {
                         // No previous scanline
-                        src += bytes;
+                        for (int x = 0; x < bytes; x++) {
+                            result[dst] = data[src];
+                            src++;
+                            dst++;
+                        }
                     }
                     else {
                         for (int x = 0; x < bytes; x++) {

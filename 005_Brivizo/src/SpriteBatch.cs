@@ -763,6 +763,8 @@ namespace Brivizo
 				{
 					Flush();
 					currentProgram = value;
+					foreach (var i in this.textureBatches.Values)
+						this.batches[i].CurrentProgram = value;
 				}
 			} 
 		}

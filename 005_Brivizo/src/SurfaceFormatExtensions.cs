@@ -28,7 +28,7 @@ namespace Brivizo {
 				case SurfaceFormat.Rgba1010102: return 32;
 				case SurfaceFormat.Rg32: return 32;
 				case SurfaceFormat.Rgba64: return 64;
-				case SurfaceFormat.Alpha8: return 32;
+				case SurfaceFormat.Alpha8: return 8;
 				case SurfaceFormat.Single: return 32;
 				case SurfaceFormat.Vector2: return 64;
 				case SurfaceFormat.Vector4: return 128;

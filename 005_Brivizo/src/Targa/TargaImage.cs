@@ -93,9 +93,9 @@ namespace Brivizo.Targa {
 				var rle = (opcode & rleBit) != 0;
 				var runCount = (opcode & ~rleBit) + 1;
 				if(rle) {
-					// This uses >= rather than >, so a repeat packet whose value ends exactly at
-					// the end of the data is dropped.
-					if(data.Location + bytesPerPixel >= data.Length) {
+					// A repeat packet whose value ends exactly at the end of the data is still
+					// decoded.
+					if(data.Location + bytesPerPixel > data.Length) {
 						return;
 					}
 					var b = data.ReadByte();
@@ -113,7 +113,7 @@ namespace Brivizo.Targa {
 							x = xStart;
 							y += yStep;
 						}
-						if(EndOfData(data, pixelData, y, origin)) {
+						if(y < 0 || y >= pixelData.Height) {
 							return;
 						}
 						pixelData[x, y, 0] = r;
@@ -131,17 +131,19 @@ namespace Brivizo.Targa {
 						if(EndOfData(data, pixelData, y, origin)) {
 							return;
 						}
-						if(data.Location + bytesPerPixel >= data.Length) {
+						if(data.Location + bytesPerPixel > data.Length) {
 							return;
 						}
 						// File pixels are stored as BGR(A); the buffer holds RGBA.
 						pixelData[x, y, 2] = data.ReadByte();
 						pixelData[x, y, 1] = data.ReadByte();
 						pixelData[x, y, 0] = data.ReadByte();
-						// In 24-bit RLE literal packets the alpha channel is left as it was, while
-						// repeat packets write 0xFF.
+						// In 24-bit RLE literal packets the alpha channel is set to 0xFF, as in
+						// repeat packets.
 						if(bytesPerPixel > 3) {
 							pixelData[x, y, 3] = data.ReadByte();
+						} else {
+							pixelData[x, y, 3] = 0xFF;
 						}
 						x += xStep;
 					}

@@ -4,7 +4,7 @@ namespace Brivizo.Text
 	{
 		public static BinaryData ToBinaryData(string str, int offset, int length)
 		{
-			var data = new BinaryData(str.Length);
+			var data = new BinaryData(length);
 			var bytes = data.Data;
 
 			// Reads str from offset and writes the output from index 0.

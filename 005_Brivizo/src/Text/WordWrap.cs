@@ -34,7 +34,7 @@ namespace Brivizo.Text {
 				cursorIndex = 0;
 			}
 			var selStartPos = Vector2.Zero;
-			var selEndPos = Vector2.Zero;
+			var selEndPos = selEnd == selStart ? Vector2.Zero : WrapString(str, font, size, maxWidth, scale, kerning, selEnd).SelStartPos - new Vector2(0, metrics.Descent * scale);
 			var linesRounded = 0;
 			// This scales font units to the requested size. For example, a 2048-unit em at size 16
 			// gives 16/2048 = 0.0078125 per unit.
@@ -122,11 +122,13 @@ namespace Brivizo.Text {
 						}
 						height += lineHeight;
 						value.Append('\n');
-						// selStart and charIndex both count the inserted newline, so they index
-						// into the wrapped text rather than the raw string. linesRounded tracks
-						// how many breaks come before the cursor, so they can be taken off again
-						// at the end.
-						selStart++;
+						// charIndex counts the inserted newline, and so does selStart when it lies
+						// at or after the break, so they index into the wrapped text rather than
+						// the raw string. linesRounded tracks how many breaks come before the
+						// cursor, so they can be taken off again at the end.
+						if(selStart >= charIndex) {
+							selStart++;
+						}
 						charIndex++;
 						if(cursorPos != null && cursorIndex == -1) {
 							linesRounded++;
@@ -171,7 +173,9 @@ namespace Brivizo.Text {
 								}
 								value.Append('\n');
 								height += lineHeight;
-								selStart++;
+								if(selStart >= charIndex) {
+									selStart++;
+								}
 								charIndex++;
 								if(cursorPos != null && cursorIndex == -1) {
 									linesRounded++;
@@ -248,7 +252,7 @@ namespace Brivizo.Text {
 		/// <summary>
 		/// Splits a word into pieces no wider than maxWidth. When a character would overflow the
 		/// chunk, the chunk is emitted and that same character is retried (i--) as the start of a
-		/// new one. A single glyph wider than maxWidth would make an empty chunk on every pass.
+		/// new one. A single glyph wider than maxWidth is kept as a chunk of its own.
 		/// </summary>
 		static IEnumerable<WordChunk> BreakWord(Font font, string text, double baseSize, double maxWidth, double scale = 1, bool kerning = true) {
 			var singleUnitInv = 1 / (double)font.UnitsPerEm * (double)baseSize;
@@ -265,7 +269,7 @@ namespace Brivizo.Text {
 					}
 				}
 				var nw = chunkWidth + w * scale;
-				if(nw > maxWidth) {
+				if(nw > maxWidth && i > chunkStart) {
 					yield return new WordChunk{
 						Chunk = text.Substring(chunkStart, i - chunkStart),
 						Width = chunkWidth

@@ -75,16 +75,16 @@ namespace Brivizo
         {
             Vector3 axis;
             float angle;
-            // When vector equals -up the cross product is zero, so the axis is rebuilt from -up
-            // instead.
+            // When vector equals -up the cross product is zero, so a half turn about an axis
+            // perpendicular to up is used instead.
             if (vector != -up)
             {
                 axis = Vector3.Cross(up, vector);
                 angle = (float) Math.Acos(Vector3.Dot(up, vector));
             } else
             {
-                axis = Vector3.Cross(-up, vector);
-                angle = (float)Math.Acos(Vector3.Dot(-up, vector));
+                axis = Vector3.Cross(up, Math.Abs(up.X) < 0.9f ? new Vector3(1, 0, 0) : new Vector3(0, 1, 0));
+                angle = oneEightyDegrees;
             }
             return Matrix4.CreateFromAxisAngle(axis, angle);
         }

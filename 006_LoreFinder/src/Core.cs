@@ -17,9 +17,9 @@ namespace LoreFinder
         private static Color clearColor = new Color(12, 13, 30);
         
         /// <summary>
-        /// 16666 ticks is about 1/60 s.
+        /// 166666 ticks is about 1/60 s.
         /// </summary>
-        private static TimeSpan physicsStep = TimeSpan.FromTicks(16666L);
+        private static TimeSpan physicsStep = TimeSpan.FromTicks(166666L);
         /// <summary>
         /// 10,000,000 / 20 ticks is 0.05 s; the jump grace of 10,000,000 / 10 ticks is 0.1 s.
         /// </summary>

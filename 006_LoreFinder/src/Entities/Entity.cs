@@ -286,6 +286,7 @@ namespace LoreFinder.Entities {
                     }
                 } else {
                     // Non-player casters need no flag and spend no mana.
+                    lastShotTime = Time.Game;
                     map.AddEntity(new Fireball(new Vector2(Mirrored ? Hitbox.Left + Hitbox.Width / 4 : Hitbox.Right - Hitbox.Width / 4, Hitbox.Top + Hitbox.Height / 2), Mirrored) {
                         IsFriendly = IsFriendly,
                         IsHostile = IsHostile

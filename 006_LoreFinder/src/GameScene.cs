@@ -590,11 +590,16 @@ namespace LoreFinder
 
                 this.SwitchMusic();
             };
-            // With flash false, neither callback runs, so corruption is not changed here.
+            // With flash false, both callbacks run at once, without the white flash.
             if (flash)
             {
                 loreFx = true;
                 Flash(Color.White, newOnOpaque, newOnComplete);
+            }
+            else
+            {
+                newOnOpaque();
+                newOnComplete();
             }
             // Music is switched right away, and again when the flash completes. By then the opaque
             // callback has raised corruption, so the second call picks the new track.

@@ -12,7 +12,9 @@ namespace LoreFinder.Maps
 			Map map = new Map();
 			// Parses the text and fills the new map through the overload taking parsed data and a
 			// map.
-			LoadFromJson(Brivizo.Serialization.Json.Parse(json, true), map);
+			var data = Brivizo.Serialization.Json.Parse(json, true);
+			LoadTilesets(data, map);
+			LoadFromJson(data, map);
 			return map;
 		}
 		//Will load tilesets into the given map.

@@ -145,6 +145,7 @@ namespace Brivizo.Tests.ShardsGame
 			ContentManager content;
 			WorldRenderer renderer;
 			public byte[] Pixels;
+			public Shards.Entities.Entity Warrior;
 
 			public RenderTiles(string contentRoot, IWorldGenerator world, params int[] tiles) : base(64, 64)
 			{
@@ -173,6 +174,8 @@ namespace Brivizo.Tests.ShardsGame
 					batch.Begin(BatchSortMode.None, TextureFilter.Nearest);
 					for (int i = 0; i < tiles.Length; i += 2)
 						renderer.DrawTile(batch, tiles[i], tiles[i + 1], new RectangleF(i * 16, 0, 32, 32), HdrColor.White);
+					if (Warrior != null)
+						renderer.DrawEntity(batch, Warrior, new RectangleF(16, 0, 32, 32), Color.White);
 					batch.End();
 					Pixels = OneFrame.ReadPixels(target);
 				}
@@ -183,12 +186,14 @@ namespace Brivizo.Tests.ShardsGame
 		[Fact]
 		public void RendererDrawsATileWithTheBordersOfItsNeighbours()
 		{
-			// The test art: full tiles red, the borders the terrains spill onto their neighbours green.
+			// The test art: full tiles red, the borders the terrains spill onto their neighbours green; the
+			// warrior red on its left half, green on its right.
 			var content = Path.Combine(Path.GetTempPath(), "shards-content-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(content);
 			foreach (var file in Directory.GetFiles(Path.Combine(TestFolder, "Content")))
 				System.IO.File.Copy(file, Path.Combine(content, Path.GetFileName(file)));
 			System.IO.File.Copy(Path.Combine(TestFolder, "Data", "Shards", "terrain.png"), Path.Combine(content, "terrain.png"), true);
+			System.IO.File.Copy(Path.Combine(TestFolder, "Data", "Shards", "entities.png"), Path.Combine(content, "entities.png"), true);
 
 			var world = Generator.FromAssembly(typeof(Shards.Generator.World).Assembly.Location);
 			var progress = world.BeginGenerate(64, 64);
@@ -230,9 +235,17 @@ namespace Brivizo.Tests.ShardsGame
 			var run = new RenderTiles(content, world, plain[0], plain[1], border[0], border[1]);
 			using (run)
 				run.Run();
-			Directory.Delete(content, true);
 			Assert.Equal(Color.Red, OneFrame.Pixel(run.Pixels, 64, 16, 16));
 			Assert.Equal(Color.Lime, OneFrame.Pixel(run.Pixels, 64, 48, 16));
+
+			// A warrior on a tile whose variation draws it mirrored is turned left to right.
+			var variation = new Variation(new RNG(2389457));
+			var mirrored = Enumerable.Range(0, 150).First(i => variation[i, 0] > 127);
+			run = new RenderTiles(content, world) { Warrior = new Shards.Entities.Entity((int)Shards.Entities.EntityType.Warrior, mirrored, 0) };
+			using (run)
+				run.Run();
+			Directory.Delete(content, true);
+			Assert.Equal(new[] { Color.Lime, Color.Red }, new[] { OneFrame.Pixel(run.Pixels, 64, 20, 8), OneFrame.Pixel(run.Pixels, 64, 44, 8) });
 		}
 	}
 }

@@ -75,10 +75,8 @@ namespace Shards.Renderer
         }
         private void DrawEntity(SpriteBatch batch, Entity entity, Sprite sprite, RectangleF destination, Color color, bool flipped)
         {
-            // Rotating a quarter turn about the centre and then flipping vertically gives a
-            // mirrored sprite.
-            if (flipped) batch.Draw(sprite[(int)Animations.Stand], destination, color, (float)Math.PI / 2, 
-                new Vector2(destination.Width / 2, destination.Height / 2), SpriteEffects.FlipVertically, 0);
+            // Flipping horizontally gives a sprite mirrored left to right.
+            if (flipped) batch.Draw(sprite[(int)Animations.Stand], destination, color, SpriteEffects.FlipHorizontally, 0);
             else batch.Draw(sprite[(int)Animations.Stand], destination, color, SpriteEffects.None, 0);
         }
 

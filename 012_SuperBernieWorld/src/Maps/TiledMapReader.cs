@@ -17,9 +17,13 @@ namespace SuperBernieWorld.Maps
 		public static Map LoadFromJson(string json)
 		{
 			Map map;
+			JsonValue data;
 			
 			map = new Map();
-			LoadFromJson(Json.Parse(json), map);
+			data = Json.Parse(json);
+			if (data.ContainsKey("tilesets"))
+				LoadTilesets(data, map);
+			LoadFromJson(data, map);
 			
 			return map;
 		}

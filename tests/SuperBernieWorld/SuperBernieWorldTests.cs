@@ -212,6 +212,8 @@ namespace Brivizo.Tests.SuperBernieWorldGame
 			}
 		}
 
+		static IEnumerable<Map> Backdrops => new[] { AssetType.World1ParallaxBg, AssetType.World2ParallaxBg, AssetType.World3ParallaxBg, AssetType.World4ParallaxBg }.Select(Assets.Get<Map>);
+
 		[Fact]
 		public void AnyKeyLeavesTheDisclaimerForTheTitle()
 		{
@@ -225,6 +227,8 @@ namespace Brivizo.Tests.SuperBernieWorldGame
 				yield return game.ToTitle();
 				Assert.Equal(-1, SpeedrunHelper.State.CurrentLevel);
 				Assert.Equal(0, SpeedrunHelper.State.GameStarted);
+				// The title's scenes are the four worlds, each before its own backdrop.
+				Assert.Equal(Backdrops, Field<GameRenderer[]>(game.Mode, "renderers").Take(4).Select(r => r.Background));
 			}
 		}
 

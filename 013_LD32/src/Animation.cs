@@ -21,6 +21,8 @@ namespace LD32
 		public Animation Clone(Brivizo.Texture texture)
 		{
 			var result = new Animation (texture, Loops);
+			result.Name = Name;
+			result.KeepTiming = KeepTiming;
 			foreach (var kvp in directions) {
 				var frames = kvp.Value;
 				var newFrames = new List<AnimFrame> ();

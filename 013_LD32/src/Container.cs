@@ -252,8 +252,9 @@ namespace LD32
 
         public override void Exit()
         {
-            // Exit assumes the game has started; game stays null until preloading is done.
-            game.Exit();
+            // The game stays null until preloading is done.
+            if (game != null)
+                game.Exit();
 
             batch.Dispose();
             

@@ -72,6 +72,12 @@ namespace Brivizo.Tests.UltraHatDimension
 
 			public override void Update(TimeSpan gameTime, TimeSpan elapsed)
 			{
+				// A run of no steps closes the window as the preloading ends, before the game starts.
+				if (steps.Length == 0 && !Content.LoadingContent && !Maps.Loading && LD32.Localization.Loaded && LD32.Editing.Blobs.Loaded)
+				{
+					Close();
+					return;
+				}
 				base.Update(gameTime, elapsed);
 				Time = gameTime;
 				if (Game == null)
@@ -221,6 +227,8 @@ namespace Brivizo.Tests.UltraHatDimension
 			Assert.Equal("Floor 1: the hall.", Story.Text["1-1"][0]);
 			Assert.True(Animations.Cursor.Animations["default"].PlayThrough);
 			Assert.NotNull(LD32.Editing.Blobs.Walls);
+			// Closing the window before the game has started ends it as well.
+			Assert.Null(Run(null).Game);
 		}
 
 		[Fact]

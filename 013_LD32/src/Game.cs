@@ -453,7 +453,7 @@ namespace LD32
 
 		void DisposeCustomMapSelect(bool stopAllMusic = false)
 		{
-			if (customMapSelect == null)
+			if (customMapSelect == null && audioContent == null)
 				return;
 			SFX.StopAllInstances();
 			// The intro track keeps playing across this teardown unless stopAllMusic is set.
@@ -463,8 +463,11 @@ namespace LD32
 				Music.StopAllInstances();
 				currentMusic = null;
 			}
+			if (customMapSelect != null)
+				customMapSelect.Dispose();
+			else if (audioContent is IDisposable)
+				((IDisposable)audioContent).Dispose();
 			audioContent = null;
-			customMapSelect.Dispose();
 			customMapSelect = null;
 			Animations.Initialize(Content);
 			Maps.CurrentTileDefs = Maps.DefaultTileDefs;
@@ -480,8 +483,8 @@ namespace LD32
 
 			// The custom pack and its content are kept only while playing one of its levels (-6)
 			// or going back to its own map select. Any other scene disposes it.
-			if (customMapSelect != null && (sceneIndex != -3 || !(mapSelectInfo is MapInfo)))
-				if (sceneIndex != -6)
+			if ((customMapSelect != null || audioContent != null) && (sceneIndex != -3 || !(mapSelectInfo is MapInfo)))
+				if (sceneIndex != -6 && sceneIndex != -7)
 					DisposeCustomMapSelect();
 
 			if (sceneIndex == -2)

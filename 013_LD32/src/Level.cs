@@ -252,7 +252,7 @@ namespace LD32 {
 					// Vertically flipped particles use a fixed 20px lift; others are lifted to sit
 					// 4px above the tile bottom.
 					var off = sp.HasFlag(SpriteEffects.FlipVertical) ? 20 : t.Height - 4;
-					batch.Draw(t, new Vector2(x - tex.Width / 2.0, y - off).Floor() - renderOffset, Color.White, sp, layerDepth - (float)x * xDepth - (float)y * yDepth);
+					batch.Draw(t, new Vector2(x - tex.Width / 2.0, y - off).Floor() - renderOffset, Color.White, sp, layerDepth - (float)(x - renderOffset.X) * xDepth - (float)(y - renderOffset.Y) * yDepth);
 				}
 			}
 		}
@@ -272,7 +272,7 @@ namespace LD32 {
 			
 			var t = tex;
 			
-			float depth = layerDepth - (float)virtualX * xDepth - (float)virtualY * yDepth;
+			float depth = layerDepth - (float)(virtualX - renderOffset.X) * xDepth - (float)(virtualY - renderOffset.Y) * yDepth;
 			
 			// In water the bottom 7px of the sprite are cut off, and it is drawn 1px lower than on
 			// land.
@@ -357,7 +357,7 @@ namespace LD32 {
 							if (tiles.TryGetValue(replace, out subTex)) {
 								// Clamped because tiles outside the padded virtual area would
 								// otherwise compute a depth below 0.
-								batch.Draw(subTex, pos, Color.White, SpriteEffects.None, Calc.Clamp(layerDepth - (float)origPos.X * xDepth - (float)origPos.Y * yDepth, 0, 1));
+								batch.Draw(subTex, pos, Color.White, SpriteEffects.None, Calc.Clamp(layerDepth - (float)pos.X * xDepth - (float)pos.Y * yDepth, 0, 1));
 							}
 						}
 						
@@ -477,6 +477,9 @@ namespace LD32 {
 			var start = rect.Top * size + rect.Left + 1;
 			
 			foreach (var layer in map.Layers) {
+				if (layer.Data == null) {
+					continue;
+				}
 				int i = 0;
 				for (int y = layer.Y; y < layer.Y + layer.Height; y++) {
 					for (int x = layer.X; x < layer.X + layer.Width; x++) {

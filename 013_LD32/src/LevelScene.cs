@@ -840,12 +840,13 @@ namespace LD32
         }
 
         /// <summary>
-        /// Finish needs a Hud; the first line reads it without checking for null. Key presses are
+        /// Finish works with or without a Hud. Key presses are
         /// accepted 3.5 seconds after finishing.
         /// </summary>
         public void Finish(bool fadeOut, bool moveBea)
         {
-            Hud.ShowDiagram = false;
+            if (Hud != null)
+                Hud.ShowDiagram = false;
             this.fadeOut = fadeOut;
             this.moveBea = moveBea;
             finished = true;
@@ -1028,8 +1029,9 @@ namespace LD32
                     entityIndex++;
                     // Each stage walks a snapshot of the entity list, so entities added or removed
                     // during a guest action do not shift the loop; when a guest pauses the turn it
-                    // is dropped from the snapshot and the walk restarts at zero, which means a
-                    // guest that has already run will not run twice after the pause ends.
+                    // is dropped from the snapshot and the walk goes on from the entry after it,
+                    // which means a guest that has already run will not run twice after the pause
+                    // ends.
                     if (ent is Guest)
                     {
                         var guest = (Guest)ent;
@@ -1037,7 +1039,7 @@ namespace LD32
                         if (Paused)
                         {
                             turnEntities.Remove(guest);
-                            entityIndex = 0;
+                            entityIndex--;
                             if (player.CurAnim == "walk")
                                 player.CurAnim = "stand";
                             return;
@@ -1063,7 +1065,7 @@ namespace LD32
                         if (Paused)
                         {
                             turnEntities.Remove(guest);
-                            entityIndex = 0;
+                            entityIndex--;
                             if (player.CurAnim == "walk")
                                 player.CurAnim = "stand";
                             return;
@@ -1131,7 +1133,7 @@ namespace LD32
                 entityIndex = 0;
             }
 
-            // Unlike stages 0 and 1, a pause here does not remove the guest or restart at zero,
+            // Unlike stages 0 and 1, a pause here does not remove the guest from the list,
             // because entityIndex has already moved past it.
             if (turnStage == 3)
             {
@@ -1529,7 +1531,7 @@ namespace LD32
                 if (e.TileX == node.X && e.TileY == node.Y && e != fab && e is Switch)
                     return false;
             }
-            return CanMoveTo(fab, node.X, node.Y, true);
+            return CanMoveTo(fab, node.X, node.Y, true, false);
         }
 
         /// <summary>

@@ -368,6 +368,10 @@ namespace LD32
 			// Rescale sets textSize, which the measurements below depend on. ResetResolutions
 			// needs menuItems to be built first.
 			Rescale();
+			// The Fullscreen value is cast to int and used as an index into windowOptions, so
+			// FullscreenType values 0, 1 and 2 must match Windowed, Borderless and Fullscreen in
+			// that order.
+			SetWindowOption();
 			ResetResolutions();
 
 			//	get languages
@@ -382,10 +386,6 @@ namespace LD32
 			string curLan = Localization.CurrentLanguage.Name;
 
 			GetMenuItem(MenuItemType.Language).Extra = curLan;
-			// The Fullscreen value is cast to int and used as an index into windowOptions, so
-			// FullscreenType values 0, 1 and 2 must match Windowed, Borderless and Fullscreen in
-			// that order.
-			SetWindowOption();
 			Vector2 size;
 
 			for (int i = 0; i < menuItems.Count; i++)
@@ -741,6 +741,8 @@ namespace LD32
 					{
 						resolutions = windowedResolutions;
 					}
+
+					curResolution = resolutions.IndexOf((string)resolution.Extra);
 				}
 				//	clear data
 				else if (menuItem.Type == MenuItemType.ClearData)

@@ -23,7 +23,7 @@ namespace LD32
             for(int i = 0; i < lines.Length; i++)
             {
                 var line = lines[i];
-                if(line == "")
+                if(line.Trim() == "")
                     continue;
                 if(!line.StartsWith("\""))
                 {

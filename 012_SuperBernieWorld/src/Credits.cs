@@ -180,7 +180,7 @@ namespace SuperBernieWorld
 			renderers[index] = new GameRenderer()
 			{
 				Map = map,
-				Background = Assets.Get<Maps.Map>((AssetType)((int)AssetType.World3ParallaxBg + index))
+				Background = Assets.Get<Maps.Map>((AssetType)((int)AssetType.World1ParallaxBg + index))
 			};
 		}
 

@@ -357,6 +357,7 @@ namespace Brivizo.Tests.SuperBernieWorldGame
 				yield return game.Tap(Escape);
 				yield return game.UntilMode<Credits>();
 				Assert.True(Field<bool>(game.Mode, "fromEndGame"));
+				Assert.Equal(Backdrops, Field<GameRenderer[]>(game.Mode, "renderers").Take(4).Select(r => r.Background));
 				yield return game.Tap(Escape);
 				yield return game.UntilMode<Titlescreen>();
 				// The title's Credits, the fifth row.

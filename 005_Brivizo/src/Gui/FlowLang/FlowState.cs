@@ -20,7 +20,13 @@ namespace Brivizo.Gui.FlowLang {
       if (assembly == null) {
         // Find the first assembly in the app domain that has a type FlowLang.Generated.<flowName>
         foreach (var asm in Platform.GetAssemblies()) {
-          type = asm.DefinedTypes.Where(t => t.FullName.StartsWith("FlowLang.Generated") && t.Name == flowName).FirstOrDefault();
+          Type[] types;
+          try {
+            types = asm.GetTypes();
+          } catch (ReflectionTypeLoadException ex) {
+            types = ex.Types.Where(t => t != null).ToArray();
+          }
+          type = types.Where(t => t.FullName.StartsWith("FlowLang.Generated") && t.Name == flowName).FirstOrDefault();
           if (type != null) {
             Assembly = asm;
             break;

@@ -1,3 +1,3 @@
-// BinaryData and the other 005 classes compiled here (PLAN.md) share their internal members with the
+// BinaryData and the other 005 classes compiled here share their internal members with the
 // rest of the engine in BrivizoDotNet.
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("BrivizoDotNet")]

@@ -201,13 +201,13 @@ namespace LD32
             // Content/<key>.json, so "2-3" loads Content/2-3.json.
             Story.Parse(((FileResult<TextFile>)fileRes).Value.Contents);
             
-            foreach (string mapThing in Story.Text.Keys)
+            foreach (string storyKey in Story.Text.Keys)
             {
                 // Indexing [0] throws on an empty key, so every story key must have at least one
                 // character.
-                if (mapThing[0].IsDigit())
+                if (storyKey[0].IsDigit())
                 {
-                    Maps.AddMap(mapThing, "Content" + Platform.PathSeparator + mapThing + ".json");
+                    Maps.AddMap(storyKey, "Content" + Platform.PathSeparator + storyKey + ".json");
                 }
             }
         }

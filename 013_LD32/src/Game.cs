@@ -601,8 +601,8 @@ namespace LD32
 			}
 			// The first map of the editor base archive serves as a non-interactive preview level
 			// at fixed scale 2.
-			var dummyDummy = new LevelScene(levelContent, c.Maps.First().Value, this, null, null, 2, false) { DisableInput = true, CanReset = false, DisableMenu = true };
-			var ed = new MapEditorScene(this, GetScale(), dummyDummy);
+			var preview = new LevelScene(levelContent, c.Maps.First().Value, this, null, null, 2, false) { DisableInput = true, CanReset = false, DisableMenu = true };
+			var ed = new MapEditorScene(this, GetScale(), preview);
 			AddScene(ed, gameTime);
 		}
 

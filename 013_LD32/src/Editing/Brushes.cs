@@ -25,7 +25,7 @@ namespace LD32.Editing
 			Water = new WaterBrush();
 			Hat = new HatBrush();
 			Player = new PlayerBrush();
-			Spluff = new SpluffBrush();
+			Guest = new GuestBrush();
 			Carpet = new CarpetBrush();
 			IDGen = new IDGenerator();
 		}
@@ -50,7 +50,7 @@ namespace LD32.Editing
 		public static HatBrush Hat = new HatBrush();
 
 		public static PlayerBrush Player = new PlayerBrush();
-		public static SpluffBrush Spluff = new SpluffBrush();
+		public static GuestBrush Guest = new GuestBrush();
 		
 		public static CarpetBrush Carpet = new CarpetBrush();
 		

@@ -75,7 +75,7 @@ namespace LD32.Editing
 		}
 	}
 
-	public class SpluffBrush : EntityBrush
+	public class GuestBrush : EntityBrush
 	{
 		/// <summary>
 		/// Values 0 to 3 are plain guests with that skin, and values 4 to 7 are the same skins

@@ -25,31 +25,31 @@ namespace LD32.Editing
 			randomTiles = new int[256, 256];
 			RNG rng = new RNG(1234567891);
 			int q = 2;
-			var unran = new List<Point>();
+			var blockCells = new List<Point>();
 			for (int j = 0; j < q; ++j)
 				for (int i = 0; i < q; ++i)
-					unran.Add(new Point(i, j));
+					blockCells.Add(new Point(i, j));
 			// With q = 2 each count is Round(4 * .25) = 1: each 2x2 block gets one 1, one 2 and
 			// two 0s.
-			int infw = Calc.Round((q * q) *.25);
-			int sclt = Calc.Round((q * q) *.25);
+			int variant1Count = Calc.Round((q * q) *.25);
+			int variant2Count = Calc.Round((q * q) *.25);
 			var tiles = new List<int>();
-			for (int i = 0; i < infw; ++i) tiles.Add(1);
-			for (int i = 0; i < sclt; ++i) tiles.Add(2);
+			for (int i = 0; i < variant1Count; ++i) tiles.Add(1);
+			for (int i = 0; i < variant2Count; ++i) tiles.Add(2);
 			// 256 / 2 = 128 blocks per axis, so the grid is fully covered.
 			for (int M = 0; M < randomTiles.GetLength(1) / q; ++M)
 			{
 				for (int N = 0; N < randomTiles.GetLength(0) / q; ++N)
 				{
-					var unrn = new List<Point>(unran);
-					var tilz = new List<int>(tiles);
-					while (tilz.Count > 0)
+					var freeCells = new List<Point>(blockCells);
+					var variantsLeft = new List<int>(tiles);
+					while (variantsLeft.Count > 0)
 					{
-						var wt = tilz[tilz.Count - 1];
-						tilz.RemoveAt(tilz.Count - 1);
-						var rn = rng.Next(unrn.Count);
-						var val = unrn[rn];
-						unrn.RemoveAt(rn);
+						var wt = variantsLeft[variantsLeft.Count - 1];
+						variantsLeft.RemoveAt(variantsLeft.Count - 1);
+						var rn = rng.Next(freeCells.Count);
+						var val = freeCells[rn];
+						freeCells.RemoveAt(rn);
 						randomTiles[N * q + val.X, M * q + val.Y] = wt;
 					}
 				}

@@ -54,9 +54,8 @@ namespace Brivizo.Text
                 return Markup.Size( Size );
             if ( IsColor )
                 return Markup.Color( Color );
-            // Style bits are clamped to 0..7 and the Reset flag is restored through the 0b01000000
-            // bit.
-            return Markup.Write( (MarkupType)(Calc.Clamp( (int)Type & 7, 0, 7 ) | (Reset ? 0b01000000 : 0)) );
+            // Only the style bits are kept, with the Reset flag.
+            return Markup.Write( (Type & MarkupType.BoldItalicUnderline) | (Reset ? MarkupType.Reset : 0) );
         }
 
         public string ToText()

@@ -52,8 +52,8 @@ namespace Brivizo.Tests.WidgetGeneratorTests
 			Assert.Contains("this.Width = Screen.Width * 0.5;", code);
 			Assert.Contains("@a.Width = this.Width * 0.5;", code);
 			Assert.Contains("@e.X = @a.Right + 1;", code);
-			// The parent path of a widget four levels down runs from the outermost ancestor.
-			Assert.Contains("this.Children[\"a\"].Children[\"b\"].Children[\"c\"].AddChild(\"d\", new Widget(@b_a_c));", code);
+			// The parent path of a widget four levels down, and the member names, run from the outermost ancestor.
+			Assert.Contains("this.Children[\"a\"].Children[\"b\"].Children[\"c\"].AddChild(\"d\", new Widget(@a_b_c));", code);
 		}
 
 		[Fact]

@@ -39,18 +39,21 @@ namespace WidgetGenerator.Parsing
         }
 
         /// <summary>
-        /// Builds the dotted path from the nearest parent outwards, then this widget's own name, so
-        /// ancestor names come out innermost first. The root's name is "this" and is skipped unless
-        /// includeThis is set.
+        /// Builds the dotted path from the outermost ancestor inwards, then this widget's own name.
+        /// The root's name is "this" and is skipped unless includeThis is set.
         /// </summary>
         public string GetFullName(string seperator, bool includeThis = true, string namePrefix = null)
         {
             var result = new StringBuilder();
 
             var widget = this;
-
+            var ancestors = new Stack<UiWidget>();
             while ((widget = widget.Parent) != null)
+                ancestors.Push(widget);
+
+            while (ancestors.Count > 0)
             {
+                widget = ancestors.Pop();
                 // The non-short-circuit | evaluates both sides, but the result is the same as ||.
                 if (widget.RelativeName != "this" | includeThis)
                 {

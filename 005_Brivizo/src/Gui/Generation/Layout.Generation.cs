@@ -433,10 +433,14 @@ namespace Brivizo.Gui.Generation
 		{
 			StringBuilder sb = new StringBuilder();
 			UiWidget widget = this;
-			// Parent names are added nearest first, so for a grandchild the result reads
-			// parent.grandparent.self.
+			// Parent names are added outermost first, so for a grandchild the result reads
+			// grandparent.parent.self.
+			var ancestors = new Stack<UiWidget>();
 			while ((widget = widget.Parent) != null)
+				ancestors.Push(widget);
+			while (ancestors.Count > 0)
 			{
+				widget = ancestors.Pop();
 				if (sb.Length > 0)
 				{
 					sb.Append(seperator);

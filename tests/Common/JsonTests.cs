@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using Brivizo.Collections;
@@ -193,6 +194,23 @@ namespace Brivizo.Tests.Common
 				read.Add(entry.Key);
 			}
 			Assert.Equal(new[] { "shorts", "bin", "half", "seven" }, read);
+
+			// Skipping steps over empty arrays and objects inside; a fraction read as an integer
+			// is cut, whatever the culture's decimal mark.
+			var culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				reader = new JsonStringReader("{\"skip\":[[],{},[{}]],\"n\":2.5,\"s\":\"3.5\"}");
+				read.Clear();
+				foreach (var entry in reader.ReadObject())
+				{
+					if (entry.Key == "skip") reader.SkipValue();
+					else read.Add(entry.Key + reader.ReadInt32(true));
+				}
+				Assert.Equal(new[] { "n2", "s3" }, read);
+			}
+			finally { CultureInfo.CurrentCulture = culture; }
 		}
 
 		[Fact]

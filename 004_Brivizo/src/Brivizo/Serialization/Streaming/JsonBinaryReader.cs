@@ -413,7 +413,7 @@ namespace Brivizo.Serialization.Streaming
 					if (!long.TryParse(str, out result))
 					{
 						double temp;
-						if (double.TryParse(str, out temp))
+						if (Calc.TryParseNumber(str, out temp))
 						{
 							return (long)Calc.Truncate(temp);
 						}

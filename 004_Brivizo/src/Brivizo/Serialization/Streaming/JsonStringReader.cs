@@ -78,6 +78,7 @@ namespace Brivizo.Serialization.Streaming
 						{
 							EndReadArray();
 							skipStack.Pop();
+							valueToken = new JsonToken(null, JsonTokenType.ArrayClose);
 						}
 					}
 					else
@@ -88,6 +89,7 @@ namespace Brivizo.Serialization.Streaming
 						{
 							EndReadObject();
 							skipStack.Pop();
+							valueToken = new JsonToken(null, JsonTokenType.ObjectClose);
 						}
 					}
 				}
@@ -264,7 +266,7 @@ namespace Brivizo.Serialization.Streaming
 					{
 						double d;
 
-						if (double.TryParse(valueToken.Value, out d))
+						if (Calc.TryParseNumber(valueToken.Value, out d))
 						{
 							return (long)Calc.Truncate(d);
 						}
@@ -286,7 +288,7 @@ namespace Brivizo.Serialization.Streaming
 				{
 					double d;
 
-					if (double.TryParse(valueToken.Value, out d))
+					if (Calc.TryParseNumber(valueToken.Value, out d))
 					{
 						return (long)Calc.Truncate(d);
 					}

@@ -17,9 +17,9 @@ namespace UniPrep
 
 		public override void Parse(Parser parser)
 		{
-			// Always consumes a Define token, even when Type is DefineBlank. The directive keyword
-			// is skipped up to the first whitespace that follows it.
-			string line = parser.Consume(DirectiveType.Define).Value.Trim();
+			// Consumes the token of its own type, Define or DefineBlank. The directive keyword is
+			// skipped up to the first whitespace that follows it.
+			string line = parser.Consume(Type).Value.Trim();
 			int start = line.IndexOfAny(new[] { ' ', '\t' });
 			Expression = start < 0 ? string.Empty : line.Substring(start).Trim();
 			Macro = new MacroParser(Expression);

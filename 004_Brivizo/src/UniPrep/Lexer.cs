@@ -57,13 +57,13 @@ namespace UniPrep
 					{
 						token = new Token(DirectiveType.Include, trimmed, i + 1);
 					}
-					else if (!args.DisableDefine && trimmed.ToLowerInvariant().StartsWith("#define"))
-					{
-						token = new Token(DirectiveType.Define, trimmed, i + 1);
-					}
 					else if (!args.DisableDefine && trimmed.ToLowerInvariant().StartsWith("#defineblank"))
 					{
 						token = new Token(DirectiveType.DefineBlank, trimmed, i + 1);
+					}
+					else if (!args.DisableDefine && trimmed.ToLowerInvariant().StartsWith("#define"))
+					{
+						token = new Token(DirectiveType.Define, trimmed, i + 1);
 					}
 					else if (!args.DisableComment && trimmed.ToLowerInvariant().StartsWith("#comment"))
 					{

@@ -182,8 +182,9 @@ namespace Brivizo.Tests.Engine
 				GL.BindBuffer(GL.ELEMENT_ARRAY_BUFFER, null);
 				GL.UseProgram(program.Program);
 
-				var vao = new VertexArrayObject();
+				// The program made current before the object is made stays current.
 				VertexArrayObject.CurrentProgram = program;
+				var vao = new VertexArrayObject();
 				vao.BindBuffer(BufferTarget.ArrayBuffer, vbo);
 				vao.BindBuffer(GL.ELEMENT_ARRAY_BUFFER, ibo);
 				vao.EnableVertexAttribArray(Spec);

@@ -11,8 +11,7 @@ namespace Brivizo.OpenGL
     public class VertexArrayObject
     {
         /// <summary>
-        /// This is shared by every instance. Constructing any instance sets it to null through
-        /// Create.
+        /// This is shared by every instance. Create sets it only when it is given a program.
         /// </summary>
         static ShaderProgram prog;
         public static ShaderProgram CurrentProgram { get { return prog; } set { prog = value; } }
@@ -29,7 +28,7 @@ namespace Brivizo.OpenGL
 
         void Create(ShaderProgram program = null)
         {
-            CurrentProgram = program;
+            CurrentProgram = program ?? CurrentProgram;
         }
         public void Bind()
         {

@@ -195,6 +195,8 @@ namespace Brivizo {
 						strokes[chr] = new Glyph(null, glyphs[chr].Metrics, false);
 						return strokes[chr];
 					}
+					if (chr == '?')
+						return null;
 					return GetGlyph('?', true);
 				}
 				return glyph;
@@ -325,14 +327,14 @@ namespace Brivizo {
 								}
 							} else {
 								var stroke_gm = GetGlyphMetrics(character, formattingCopy, scale);
-								var sel_adv = stroke_gm.AdvanceWidth * scale;
+								var sel_adv = stroke_gm.AdvanceWidth;
 								if (formattingCopy.Kerning && codePoints.Next > 0) {
 									var kerning = GetKerning(character, codePoints.Next, formattingCopy, scale);
 									if (kerning != 0)
 										sel_adv += kerning;
 								}
 								if (codePoints.Index >= selection.Start && codePoints.Index < selection.End) {
-									var rect = new RectangleF(caretX, caretY - selMetrics.Ascent, sel_adv * scale, selMetrics.Linespace);
+									var rect = new RectangleF(caretX, caretY - selMetrics.Ascent, sel_adv, selMetrics.Linespace);
 									if (codePoints.Index >= visibleStartIndex && codePoints.Index < visibleEndIndex) {
 										batch.DrawRectangle(rect, selectionColor.Value, 0);
 									}
@@ -510,9 +512,9 @@ namespace Brivizo {
 				Load(content, file, (string)args[0], name, true, false, true);
 				return;
 			}
-			// Three or more arguments must be in the order extension, premultiplyAlpha, mipmapped,
-			// disposeCanvas, or the casts throw.
-			Load(content, file, (string)args[0], name, (bool)args[1], (bool)args[2], (bool)args[3]);
+			// More arguments must be in the order extension, premultiplyAlpha, mipmapped,
+			// disposeCanvas, or the casts throw; those left out keep the defaults above.
+			Load(content, file, (string)args[0], name, (bool)args[1], args.Length > 2 && (bool)args[2], args.Length < 4 || (bool)args[3]);
 		}
 		private void Load(ContentManager content, string file, string ext, string name, bool premultiplyAlpha, bool mipmapped, bool disposeCanvas) {
 			if (!ext.StartsWith("."))

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Brivizo.Gui;
+using Brivizo.Serialization;
 using Brivizo.Text;
 using Xunit;
 
@@ -229,8 +230,14 @@ namespace Brivizo.Tests.Engine
 		public void PixelFontDrawsTheCellsOfItsAtlas()
 		{
 			PixelFont font = null;
-			byte[] pixels = null;
-			FontGame.Run(game => font = game.Content.Load<PixelFont>("pixelfont"), game =>
+			Texture atlas = null;
+			byte[] pixels = null, selected = null, lacking = null;
+			FontGame.Run(game =>
+			{
+				// Extension and premultiplied alpha given, the rest left to their defaults.
+				font = game.Content.Load<PixelFont>("pixelfont", "png", true);
+				atlas = game.Content.LoadTexture("pixelfont.png");
+			}, game =>
 			{
 				Assert.Equal(18, font.Measure("AB", new Formatting(2, false, false, false, false, null), 1, false).Width);
 				pixels = Draw(game.GraphicsDevice, 48, 24, () =>
@@ -240,7 +247,15 @@ namespace Brivizo.Tests.Engine
 					font.DrawAligned("A", new Vector2(20, 14), Color.White, HAlign.Center, VAlign.Top, stroke: false, strokeColor: Color.Blue);
 					font.DrawAligned("A", 40, 14, Color.White, HAlign.Center, VAlign.Top, strokeColor: Color.Blue);
 				});
+				// At size 2 the selection of B starts after A's 8 pixels and is B's 10 pixels wide.
+				var selection = new TextSelection(null) { InitialIndex = 1, FinalIndex = 2 };
+				selected = Draw(game.GraphicsDevice, 48, 24, () => font.Draw("AB", 0, 2, new Formatting(2, false, false, false, false, null), 1, 0, 12, HdrColor.White, HdrColor.White, false, null, null, selection, Color.Lime));
+				// An outlined font with no '?' leaves out the characters it lacks.
+				var json = Json.Parse("{\"ascent\": 4, \"descent\": -1, \"linegap\": 1, \"advance\": 1, \"glyphs\": [{\"chr\": \"A\", \"width\": 3}], \"stroke\": [{\"chr\": \"A\", \"width\": 5}]}");
+				lacking = Draw(game.GraphicsDevice, 48, 24, () => new PixelFont(atlas, json).Draw("ZA", 2, 10, Color.White));
 			});
+			Assert.Equal(Rectangle.FromLTRB(8, 4, 18, 16), Ink(selected, 48, c => c == Color.Lime));
+			Assert.Equal(Rectangle.FromLTRB(1, 6, 6, 11), Ink(lacking, 48));
 
 			Func<int, int, Color> at = (x, y) => OneFrame.Pixel(pixels, 48, x, y);
 			// Cells of five rows from the ascent above the baseline; B keeps its red, Z is drawn as '?'.

@@ -83,6 +83,10 @@ namespace Brivizo.Tests.LoreFinderGame
 			IEnumerable<int> Frames(LoreRun run)
 			{
 				var p = run.Player;
+				// Only the player picks the pistol up.
+				var pistol = run.Game.Map.Entities.OfType<Pistol>().Single();
+				pistol.CollidedWidth(run.Game.Map, new Bullet(pistol.Position, false));
+				log.Add("taken by a bullet " + Core.Player.Flags.Contains(PlayerFlags.Pistol));
 				foreach (var f in run.Walk(K.SDLK_d, () => Core.Player.Flags.Contains(PlayerFlags.Pistol), 60)) yield return f;
 				log.Add("pistol at " + (p.X > 4));
 				double x = p.X;
@@ -102,7 +106,7 @@ namespace Brivizo.Tests.LoreFinderGame
 				log.Add("shot " + (bullet.X > x + 1));
 			}
 
-			Assert.Equal(new[] { "pistol at True", "stopped True", "on the platform True", "dropped True", "shot True" }, log);
+			Assert.Equal(new[] { "taken by a bullet False", "pistol at True", "stopped True", "on the platform True", "dropped True", "shot True" }, log);
 		}
 
 		[Fact]

@@ -33,9 +33,9 @@ namespace LoreFinder.Entities
         {
             base.CollidedWidth(map, other);
 
-            // Unlike the other pickups, this adds the flag for any colliding entity, not only the
-            // player-controlled one, and without an Invisible check.
-            Core.Player.Flags.Add(PlayerFlags.Pistol);
+            // Like the other pickups, only the player takes it, and only while it is visible.
+            if (other.IsPlayerControlled && !Invisible)
+                Core.Player.Flags.Add(PlayerFlags.Pistol);
         }
     }
 }

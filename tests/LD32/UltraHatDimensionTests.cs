@@ -401,6 +401,18 @@ namespace Brivizo.Tests.UltraHatDimension
 		}
 
 		[Fact]
+		public void TheStreamBrushFlowsTheWayItIsDraggedSidewaysFirst()
+		{
+			var brush = new LD32.Editing.StreamBrush();
+			Assert.True(brush.Reorient(5, 5, 4, 6));
+			Assert.Equal(Direction.DirLeft, brush.Direction);
+			Assert.True(brush.Reorient(5, 5, 5, 6));
+			Assert.Equal(Direction.DirDown, brush.Direction);
+			Assert.False(brush.Reorient(5, 5, 5, 5));
+			Assert.Equal(Direction.DirDown, brush.Direction);
+		}
+
+		[Fact]
 		public void TheStoryGivesEachStageATextAndAMapAndFlagsFloorsAndTheEnd()
 		{
 			Story.Parse("intro\n\"a\"\n1-1\n\"b\"\n2-1\n\"c\"\nend\n\"d\"\n");

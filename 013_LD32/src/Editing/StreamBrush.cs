@@ -42,14 +42,14 @@ namespace LD32.Editing
 				Direction = Direction.DirRight;
 				return true;
 			}
-			else if (toY > fromY)
-			{
-				Direction = Direction.DirDown;
-				return true;
-			}
 			else if (toX < fromX)
 			{
 				Direction = Direction.DirLeft;
+				return true;
+			}
+			else if (toY > fromY)
+			{
+				Direction = Direction.DirDown;
 				return true;
 			}
 			else if (toY < fromY)
